@@ -1,0 +1,17 @@
+using PANRServ.Entity;
+using Newtonsoft.Json;
+using PANRServ.Data;
+
+namespace PANRServ.Subscription
+{
+    /// <summary>
+    /// Kinds of events the web socket subscribes to.
+    /// </summary>
+    public enum SubscriptionType
+    {
+        ACTIVITY,
+        CONNECTED,
+        ALERT,
+        LOCK_STATUS
+    }
+}
