@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using ADPodPureAccess;
 using Melravia.PureAccess.ADPod.Common;
 using Melravia.PureAccess.ADPod.Core;
 using Melravia.PureAccess.ADPod.Core.PureAccess;
 using Melravia.PureAccess.ADPod.Entity.Common;
 using Melravia.PureAccess.ADPod.Entity.PureAccess;
 using Newtonsoft.Json;
-using PANRServ.Extensions;
 using PANRServ.Properties;
 using PANRServ.Service.PureAccess;
 using log4net.Config;
@@ -142,7 +140,7 @@ namespace PANRServ {
         }
       } catch ( Exception ex ) {
         LogUtil.Error( ex.Message, ex );
-        UpdateStatLine( (int)PANRServMenu.Logging.ERROR, "Exception: " + ex.Message );
+        UpdateStatLine( (int)LogType.Error, "Exception: " + ex.Message );
       }
       string contents = System.IO.File.ReadAllText(filePath);
       for ( int rowIdx = 0; rowIdx < dataGridViewTimezoneMap.Rows.Count; rowIdx++ ) {
@@ -206,7 +204,7 @@ namespace PANRServ {
                                  )
                 == DialogResult.No) {
           labelTZGrid_status.Text = "Timezone Configuration Export canceled by user.";
-          UpdateStatLine( (int)PANRServMenu.Logging.INFO, "Timezone Configuration Export canceled by user." );
+          UpdateStatLine( (int)LogType.Info, "Timezone Configuration Export canceled by user." );
           return;
         }
         Timezone timezone = new Timezone();
@@ -230,7 +228,7 @@ namespace PANRServ {
         string jsonOutput = JsonConvert.SerializeObject( timezone );
         System.IO.File.WriteAllText( filePath, jsonOutput );
         labelTZGrid_status.Text = "Exported timezone config to: " + TextBoxTzGridExportJsonFilenameText.Trim() + ".  To activate, manually rename to timezone.json";
-        UpdateStatLine( (int)PANRServMenu.Logging.INFO,    "Exported timezone config to: " + TextBoxTzGridExportJsonFilenameText.Trim() 
+        UpdateStatLine( (int)LogType.Info,    "Exported timezone config to: " + TextBoxTzGridExportJsonFilenameText.Trim() 
                                                          + ".  To activate, manually rename to timezone.json" );
       } catch ( Exception ex ) {
         LogUtil.Error(ex.Message, ex);

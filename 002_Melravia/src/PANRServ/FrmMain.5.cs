@@ -4,8 +4,6 @@ using System.Media;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using Melravia.PureAccess.ADPod.Entity.PureAccess;
-using static SharedFiles.ClsIsoGlobals; // Need dateTimeToTimestampString() 
-using static SharedFiles.ClsUserCleanupStuff;
 using RestSharp; // Source: https://github.com/restsharp/RestSharp most recent tags are versions
 
 namespace PANRServ {

@@ -22,9 +22,7 @@ using static PANRServ.PaSrvrConn.TcpClientThreadClass;
 using PANRServ.PaSrvrConn;
 using Melravia.PureAccess.ADPod.Core;
 using Melravia.PureAccess.ADPod.Core.PureAccess;
-using Melravia.PureAccess.ADPod.Entity.Application;
 using Melravia.PureAccess.ADPod.Entity.PureAccess;
-using LogLevel = Melravia.PureAccess.ADPod.Common.LogLevel;
 using RestSharp;
 using PANRServ.Service.PureAccess;
 
@@ -463,51 +461,6 @@ namespace PANRServ
 
         #endregion server thread stuff
         #endregion Public, Private & Accessors/Protected Methods
-
-        //  We will create a delegate type that defines the signature to write to the shared resource in the textbox.
-        // This is necessary because only the thread that created the textbox
-        // can edit its value, and we need to marshall edits from another thread.
-        // We also need to check to see if we need to invoke (as is true if it is from another call),
-        // and if so, create our delegate, and then invoke appropriately.
-
-        public delegate void DoGetAccessPointsDelegate();
-
-        public delegate string DoBuildAccessPointStringDelegate();
-
-        public delegate Task<string> DoGetUsersDelegate();
-        public delegate Task<ILookup<long?, string>> DoGetUsersWithImagesDelegate();
-
-        public delegate IEnumerable<Melravia.PureAccess.ADPod.Entity.PureAccess.User> DoGetUserDelegate(string userid);
-
-        public delegate Task<string> DoGetUserImagesDelegate(string userid);
-
-        public delegate string DoAdmitDelegate(PACommand pac);
-
-        public delegate string DoUnlockDelegate(PACommand pac);
-
-        public delegate string DoLockdownDelegate(PACommand pac);
-
-        public delegate string GetTenantDelegate();
-
-        public delegate string DoSetNormalDelegate(PACommand pac);
-
-        public delegate string FindAccessPointFromNameDelegate(string name);
-
-        public delegate void SetStatusLabelDelegate(int debugT, string val);
-
-        public delegate void TimeZoneGridDaylightSavingsDeletegate(bool value);
-
-        public delegate void UpdateStatLineDelegate(int debug, String msg);
-
-        public delegate void UpdateStatusDelegate(int debug, string msg); // updates from TcpThread
-
-        public delegate void UpdateStatSplitDelegate(int debug, string msg);
-
-        public delegate void SaveConfigurationDelegate(bool doIt);
-
-        public delegate string PaTestGetUsersDelegate();
-
-        public delegate Melravia.PureAccess.ADPod.Entity.PureAccess.AccessPoint FindAccessPointByIdDelegate(long accessPointId);
 
         public static bool DaylightSavings;
 

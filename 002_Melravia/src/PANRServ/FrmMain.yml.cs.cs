@@ -1,30 +1,23 @@
 using System;
 using System.Windows.Forms;
 using log4net;
-using Entity;
 using System.IO;
 using System.Net.Sockets;
 using System.Collections.Generic;
 using System.Linq;
 using PANRServ.PaBasic;
-using PANRServ.PaConnection;
 using PANRServ.PaSrvrConn;
-using PANRServ.Service.Common;
 using PANRServ.Service.PureAccess;
-using Timezone;
 using MXPBridgeSrvc;
 using System.Timers;
 using Melravia.PureAccess.ADPod.Common;
-using Melravia.PureAccess.ADPod.Core.Common;
+using Melravia.PureAccess.ADPod.Core.PureAccess;
 using Melravia.PureAccess.ADPod.Data;
 using Melravia.PureAccess.ADPod.Entity.Common;
 using Melravia.PureAccess.ADPod.Entity.PureAccess;
-using Microsoft.Practices.Unity;
+using Unity;
 using Newtonsoft.Json;
-using PANRServ.PaSrvrConn.WebSocket;
-using PANRServ.Service.Interface;
 using Polly;
-using Website.Common.Core;
 
 namespace PANRServ
 {
@@ -505,12 +498,12 @@ namespace PANRServ
                 }
                 // The parsed result is also stored on the connection thread, so the cache changes
                 // even if the grid is not filled.
-                TcpClientThreadClass.TimeZoneCache = JsonConvert.DeserializeObject<Timezone.Timezone>(json);
+                TcpClientThreadClass.TimeZoneCache = JsonConvert.DeserializeObject<Timezone>(json);
                 var timezones = TcpClientThreadClass.TimeZoneCache?.Result;
 
                 if (timezones != null)
                 {
-                    foreach (Timezone_line tzLine in timezones)
+                    foreach (Timezone.Timezone_line tzLine in timezones)
                     {
                         string id = tzLine.id ?? "";
                         string label = tzLine.label ?? "";

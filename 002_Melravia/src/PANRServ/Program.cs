@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using Melravia.PureAccess.ADPod.Common;
 using SharedFiles;
-using static SharedFiles.ClsIsoGlobals; // Need dateTimeToTimestampString()
 using static PANRServ.FrmMain;
 
 namespace PANRServ {
@@ -21,6 +20,7 @@ namespace PANRServ {
         /// </summary>
         [STAThread]
         private static void Main(string[] args) {
+            log4net.Config.XmlConfigurator.Configure();
             try {
                 try {
                     _formMain = new FrmMain();

@@ -379,7 +379,7 @@ namespace PANRServ
 
                     // An open action re-reads the single point by id, so its status is current
                     // rather than taken from the cache or the list.
-                    if (getAccessPointAction == Enums.GetAccessPointAction.OpenAccessPoint)
+                    if (getAccessPointAction == Enums.GetAccessPointAction.Admit)
                         accessPoint = _pureAccessFacade.GetAccessPoint(accessPoint.Id, true);
                     return accessPoint;
                 }

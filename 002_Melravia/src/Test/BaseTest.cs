@@ -1,6 +1,6 @@
 namespace Test
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// Test base that builds T from a Unity container after the subclass registers its

@@ -5,7 +5,6 @@ using System.IO;
 using System.Windows.Forms;
 using log4net;
 using PANRServ.Enums;
-using PANRServ.ExceptionHandler;
 using PANRServ.PaSrvrConn;
 using Melravia.PureAccess.ADPod.Common;
 using Melravia.PureAccess.ADPod.Entity.PureAccess;

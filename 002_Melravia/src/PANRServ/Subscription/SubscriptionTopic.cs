@@ -1,5 +1,4 @@
 using System;
-using PANRServ.EventBroker.Event;
 
 namespace PANRServ.Subscription
 {

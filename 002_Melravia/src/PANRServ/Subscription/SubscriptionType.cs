@@ -1,6 +1,4 @@
-using PANRServ.Entity;
 using Newtonsoft.Json;
-using PANRServ.Data;
 
 namespace PANRServ.Subscription
 {

@@ -1,7 +1,7 @@
 using Melravia.PureAccess.ADPod.Common;
 using Melravia.PureAccess.ADPod.Data;
 using Melravia.PureAccess.ADPod.Service.PureAccess;
-using Microsoft.Practices.Unity;
+using Unity;
 using PANRServ.Service.PureAccess;
 using System.Security.Cryptography;
 

@@ -1,5 +1,4 @@
 using Melravia.PureAccess.ADPod.Entity;
-using PANRServ.Exceptions;
 
 namespace Melravia.PureAccess.ADPod.Data
 {

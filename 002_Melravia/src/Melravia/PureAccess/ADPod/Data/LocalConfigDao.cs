@@ -1,6 +1,5 @@
 using System.Configuration;
 using PANRServ.Properties;
-using Melravia.PureAccess.ADPod.Service.Cache;
 using Melravia.PureAccess.ADPod.Entity;
 
 namespace Melravia.PureAccess.ADPod.Data

@@ -385,7 +385,7 @@ namespace Melravia.PureAccess.ADPod.Data
         public IRestResponse Admit(long accessPointId)
         {
             var restRequest = GenerateRequest($"{Apiv2Url}/accesspoints/commands", Method.PUT);
-            restRequest.AddJsonBody(BuildAccessPointCommands(accessPointId, CommandType.Admit));
+            restRequest.AddJsonBody(BuildAccessPointCommands(accessPointId, CommandType.admit));
             var restResponse = _restClient.Execute(restRequest);
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
@@ -404,7 +404,7 @@ namespace Melravia.PureAccess.ADPod.Data
 
         /// <summary>
         /// The body is a JSON array holding one command. Command carries the enum member's name as
-        /// text, for example "Unlock".
+        /// text, for example "unlock".
         /// </summary>
         private static List<AccessPointCommand> BuildAccessPointCommands(long accessPointId, CommandType commandType)
         {
@@ -415,7 +415,7 @@ namespace Melravia.PureAccess.ADPod.Data
         public IRestResponse Unlock(long accessPointId)
         {
             var restRequest = GenerateRequest($"{Apiv2Url}/accesspoints/commands", Method.PUT);
-            restRequest.AddJsonBody(BuildAccessPointCommands(accessPointId, CommandType.Unlock));
+            restRequest.AddJsonBody(BuildAccessPointCommands(accessPointId, CommandType.unlock));
             var restResponse = _restClient.Execute(restRequest);
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
@@ -435,7 +435,7 @@ namespace Melravia.PureAccess.ADPod.Data
         public IRestResponse LockDown(long accessPointId)
         {
             var restRequest = GenerateRequest($"{Apiv2Url}/accesspoints/commands", Method.PUT);
-            restRequest.AddJsonBody(BuildAccessPointCommands(accessPointId, CommandType.LockDown));
+            restRequest.AddJsonBody(BuildAccessPointCommands(accessPointId, CommandType.lockdown));
             var restResponse = _restClient.Execute(restRequest);
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
@@ -455,7 +455,7 @@ namespace Melravia.PureAccess.ADPod.Data
         public IRestResponse SetNormal(long accessPointId)
         {
             var restRequest = GenerateRequest($"{Apiv2Url}/accesspoints/commands", Method.PUT);
-            restRequest.AddJsonBody(BuildAccessPointCommands(accessPointId, CommandType.SetNormal));
+            restRequest.AddJsonBody(BuildAccessPointCommands(accessPointId, CommandType.schedule));
             var restResponse = _restClient.Execute(restRequest);
 
             if (FrmMain.CheckBoxShowReqBaseUrl)

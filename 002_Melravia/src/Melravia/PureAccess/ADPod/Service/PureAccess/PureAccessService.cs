@@ -5,10 +5,8 @@ using System.Threading;
 using Melravia.PureAccess.ADPod.Common;
 using Melravia.PureAccess.ADPod.Entity.PureAccess;
 using RestSharp;
-using RestSharp.Deserializers;
+using RestSharp.Serialization.Json;
 using Melravia.PureAccess.ADPod.Data;
-using Melravia.PureAccess.ADPod.Service.Cache;
-using Melravia.PureAccess.ADPod.Service.Transaction;
 using Newtonsoft.Json;
 using Melravia.PureAccess.ADPod.Entity.ExtensionMethods;
 
@@ -168,7 +166,7 @@ namespace Melravia.PureAccess.ADPod.Service.PureAccess
 
         private static List<AccessPoint> FilterOutEngageAccessPoints(List<AccessPoint> accessPoints)
         {
-            return accessPoints.Where(accessPoint => accessPoint.DeviceType.GetDeviceCategory() == DeviceCategory.AccessPoint || accessPoint.DeviceType.GetDeviceCategory() == DeviceCategory.EngageOnPureAccess).ToList();
+            return accessPoints.Where(accessPoint => accessPoint.DeviceType.GetDeviceCategory() == DeviceCategory.LEGACY_MELRAVIA || accessPoint.DeviceType.GetDeviceCategory() == DeviceCategory.ENGAGE_WIRELESS).ToList();
         }
 
         public IRestResponse Admit(long accessPointId)
