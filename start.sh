@@ -1,8 +1,10 @@
 #!/usr/bin/env bash
-# Builds PANRServ and starts it under Mono, on the current display or, without one, under Xvfb.
+# Starts the service stand-in when it is not running, builds PANRServ and starts it under Mono, on the
+# current display or, without one, under Xvfb.
 set -euo pipefail
 cd "$(dirname "$0")"
 bash prepare.sh
+bash stubs/AccessControlStandIn/start.sh
 dotnet build PANRServ/PANRServ.csproj -v q -nologo
 export MONO_IOMAP=all
 export PATH="$PWD/stubs/bin:$PATH"

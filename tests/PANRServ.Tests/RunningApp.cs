@@ -1,0 +1,282 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Melravia.PureAccess.ADPod.Data;
+using Xunit;
+
+namespace PANRServ.Tests
+{
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<RunningApp>
+    {
+    }
+
+    /// <summary>
+    /// The program as a user starts it after saving the stand-in's settings: one FrmMain on its own
+    /// UI thread for the whole run, the stand-in (stubs/AccessControlStandIn, started by test.sh) as
+    /// the service, and a TCP listener of the test's own as the local system's output port.
+    /// </summary>
+    public sealed class RunningApp : IDisposable
+    {
+        public const string InputUser = "acm";
+        public const string InputPass = "secret1";
+        public static readonly string StandInUrl = Environment.GetEnvironmentVariable("STANDIN_URL") ?? "https://localhost:8443";
+
+        public readonly JObject StandInData;
+        public readonly string WorkFolder;
+        public readonly string ImageFolder;
+        public readonly int InputPort = FreePort();
+        public readonly OutputListener Output = new OutputListener();
+        public FrmMain Form { get; private set; }
+        private readonly Thread _uiThread;
+
+        public RunningApp()
+        {
+            var binFolder = AppDomain.CurrentDomain.BaseDirectory;
+            var root = binFolder;
+            while (!File.Exists(Path.Combine(root, "PANRServ.slnx"))) root = Path.GetDirectoryName(root);
+            StandInData = JObject.Parse(File.ReadAllText(Path.Combine(root, "stubs", "AccessControlStandIn", "data.json")));
+
+            // Mono keeps user settings under XDG_DATA_HOME: the run gets its own, empty one.
+            var home = Path.Combine(Path.GetTempPath(), "panrserv-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
+            WorkFolder = Directory.CreateDirectory(Path.Combine(home, "work")).FullName;
+            ImageFolder = Directory.CreateDirectory(Path.Combine(home, "images")).FullName;
+            Program.ThisBaseDir = WorkFolder;
+
+            KeepTheClientConfigurationSystem();
+
+            // Saved as the Config tab's Save Settings saves them.
+            var config = new LocalConfigDao();
+            config.LocalConfig.PaUrl = StandInUrl;
+            config.LocalConfig.PaUsername = (string)StandInData["User"];
+            config.LocalConfig.PaPassword = (string)StandInData["Password"];
+            config.LocalConfig.InputPort = InputPort.ToString();
+            config.LocalConfig.InputUser = InputUser;
+            config.LocalConfig.InputPass = InputPass;
+            config.LocalConfig.InputImgPath = ImageFolder;
+            config.LocalConfig.OutputPort = Output.Port.ToString();
+            config.LocalConfig.LogLevel = "5";
+            config.LocalConfig.LogMaxBytes = "32767";
+            config.SaveLocalConfig();
+
+            // As Program.Main does before it creates the form, from the program's own configuration.
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(binFolder, "PANRServ.exe.config")));
+            var shown = new ManualResetEventSlim();
+            _uiThread = new Thread(() =>
+            {
+                Form = new FrmMain();
+                Form.Shown += (sender, e) => shown.Set();
+                Application.Run(Form);
+            }) { IsBackground = true };
+            _uiThread.SetApartmentState(ApartmentState.STA);
+            _uiThread.Start();
+            Assert.True(shown.Wait(TimeSpan.FromSeconds(90)), "FrmMain was not shown");
+            Assert.True(WaitFor(() => LogText.Contains("RECEIVED: Websocket Stomp Message ... CONNECTED"), 30), "no websocket: " + LogText);
+            // The four SUBSCRIBE frames follow CONNECT after three seconds.
+            Assert.True(WaitFor(() => Publish("access-points-connected", new { AccessPointId = 0 }) == 1, 15), "not subscribed");
+        }
+
+        /// <summary>
+        /// Mono's System.Web, which RestSharp loads with its first query string, swaps the
+        /// configuration system for an HttpConfigurationSystem. In the program's own (default)
+        /// AppDomain the settings still open as before, but in xunit's AppDomain the swapped system
+        /// no longer reads this domain's configuration, so the settings provider of App.config is
+        /// lost. The swap is made to happen here, and the client system is put back.
+        /// </summary>
+        private static void KeepTheClientConfigurationSystem()
+        {
+            System.Configuration.ConfigurationManager.GetSection("configProtectedData");
+            var field = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            var clientSystem = field.GetValue(null);
+            var request = new RestSharp.RestRequest("standin/health", RestSharp.Method.GET);
+            request.AddQueryParameter("swap", "now and here");
+            new RestSharp.RestClient(StandInUrl).Execute(request);
+            field.SetValue(null, clientSystem);
+        }
+
+        public string LogText => OnUi(() => Form.TextBoxLogText);
+
+        public T OnUi<T>(Func<T> func) => (T)Form.Invoke(func);
+
+        public void OnUi(Action action) => Form.Invoke(action);
+
+        public T Find<T>(string name) where T : Control => OnUi(() => (T)Form.Controls.Find(name, true).Single());
+
+        public string Text(string name) => OnUi(() => Find<Control>(name).Text);
+
+        public void SetText(string name, string text) => OnUi(() => Find<Control>(name).Text = text);
+
+        public void Click(string name) => OnUi(() => Find<Button>(name).PerformClick());
+
+        /// <summary>
+        /// Clicks a button that prompts for text, answers the prompt (null cancels it) and waits
+        /// until the click is handled.
+        /// </summary>
+        public void ClickAndAnswer(string name, string answer)
+        {
+            var click = Form.BeginInvoke(new Action(() => Find<Button>(name).PerformClick()));
+            Form prompt = null;
+            Assert.True(WaitFor(() => (prompt = OnUi(() => Application.OpenForms.OfType<MXPBridge.MessageBoxCp>().FirstOrDefault())) != null, 10));
+            OnUi(() =>
+            {
+                if (answer != null) prompt.Controls.Find("textBoxMain", true).Single().Text = answer;
+                ((Button)prompt.Controls.Find(answer != null ? "buttonOkay" : "buttonCancel", true).Single()).PerformClick();
+            });
+            Form.EndInvoke(click);
+        }
+
+        /// <summary>
+        /// Log lines added while the action runs.
+        /// </summary>
+        public string LogOf(Action action)
+        {
+            var before = LogText.Length;
+            action();
+            Thread.Sleep(300);
+            var log = LogText;
+            return log.Length >= before ? log.Substring(before) : log;
+        }
+
+        /// <summary>
+        /// Publishes an event on the stand-in's control endpoint; returns the number of subscribers
+        /// it reached.
+        /// </summary>
+        public int Publish(string topic, object body)
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                var answer = client.UploadString(StandInUrl + "/standin/events/" + topic, JsonConvert.SerializeObject(body));
+                return (int)JObject.Parse(answer)["delivered"];
+            }
+        }
+
+        /// <summary>
+        /// Reads the stand-in's own API, as the service answers it now.
+        /// </summary>
+        public JToken StandIn(string path)
+        {
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(
+                    Encoding.UTF8.GetBytes(StandInData["User"] + ":" + StandInData["Password"]));
+                return JToken.Parse(client.DownloadString(StandInUrl + path));
+            }
+        }
+
+        public static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                if (condition()) return true;
+                Thread.Sleep(100);
+            }
+            return condition();
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            OnUi(() => Form.Close());
+            _uiThread.Join(TimeSpan.FromSeconds(10));
+            Output.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The local system's output port: keeps every '|'-ended line that reaches it.
+    /// </summary>
+    public sealed class OutputListener : IDisposable
+    {
+        public readonly int Port = RunningApp.FreePort();
+        private readonly StringBuilder _received = new StringBuilder();
+        private TcpListener _listener;
+
+        public OutputListener()
+        {
+            Start();
+        }
+
+        public string Received
+        {
+            get { lock (_received) return _received.ToString(); }
+        }
+
+        public void Start()
+        {
+            _listener = new TcpListener(IPAddress.Loopback, Port);
+            _listener.Start();
+            var listener = _listener;
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var client = listener.AcceptTcpClient();
+                        new Thread(() => Read(client)) { IsBackground = true }.Start();
+                    }
+                }
+                catch (SocketException)
+                {
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        private void Read(TcpClient client)
+        {
+            var buffer = new byte[8192];
+            try
+            {
+                int count;
+                var stream = client.GetStream();
+                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    lock (_received) _received.Append(Encoding.UTF8.GetString(buffer, 0, count));
+                }
+            }
+            catch (IOException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Waits for a received line that contains all the parts and returns it, or null.
+        /// </summary>
+        public string WaitForLine(int seconds, params string[] parts)
+        {
+            string line = null;
+            RunningApp.WaitFor(() => (line = Received.Split('|').FirstOrDefault(l => parts.All(l.Contains))) != null, seconds);
+            return line;
+        }
+
+        public void Stop()
+        {
+            _listener.Stop();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using Melravia.PureAccess.ADPod.Core;
+using Melravia.PureAccess.ADPod.Core.PureAccess;
+using Melravia.PureAccess.ADPod.Data;
+using PANRServ.Service.PureAccess;
+using Unity;
+using Xunit;
+
+namespace PANRServ.Tests
+{
+    [Collection("App")]
+    public class SignInTests
+    {
+        private readonly RunningApp _app;
+
+        public SignInTests(RunningApp app)
+        {
+            _app = app;
+        }
+
+        [Fact]
+        public void Start_SignsInPreloadsTenantDoorsAndUsersAndOpensTheWebsocket()
+        {
+            Assert.Equal(7, HttpCacheService.Instance.GetUserIdFromCache());
+            Assert.Equal(42, HttpCacheService.Instance.GetTenantFromCache().Id);
+            Assert.Equal(5, HttpCacheService.Instance.GetAccessPointsFromCache().Count);
+            Assert.Equal(4, HttpCacheService.Instance.GetUsersFromCache().Count);
+            var log = _app.LogText;
+            Assert.Contains("GET Request.Resource: /api/v0/activedirectory/getTenantForActiveDirectoryByUser", log);
+            Assert.Contains("GET Request.Resource: /api/v2/accesspoints/status", log);
+            Assert.Contains("GET Request.Resource: /api/v2/users", log);
+            Assert.Contains("WebSocket (for events) CONNECTING to wss://localhost:", log);
+            Assert.EndsWith(" On", _app.OnUi(() => _app.Form.Controls.Find("statusStrip1", true)[0] is System.Windows.Forms.StatusStrip strip ? strip.Items[1].Text : ""));
+        }
+
+        [Fact]
+        public void WrongPassword_IsRefusedAndTheLogTabShowsIt()
+        {
+            var creator = new Creator();
+            var wrongConfig = creator.Create<ILocalConfigDao>();
+            wrongConfig.LocalConfig.PaPassword = "not-the-password";
+            creator.Container.RegisterInstance(wrongConfig);
+            try
+            {
+                var log = _app.LogOf(() => Assert.False(creator.Create<IPureAccessFacade>().TestConnection()));
+
+                Assert.Contains("[SetRequestTokens] Response FAILED: \"Bad credentials", log);
+                Assert.Equal(0, HttpCacheService.Instance.GetUserIdFromCache());
+            }
+            finally
+            {
+                Assert.True(new Creator().Create<IPureAccessFacade>().TestConnection());
+            }
+            Assert.Equal(7, HttpCacheService.Instance.GetUserIdFromCache());
+        }
+    }
+}
