@@ -11,7 +11,8 @@ if curl -skf "https://localhost:$STANDIN_PORT/standin/health" >/dev/null 2>&1; t
 fi
 mkdir -p run
 if [ ! -f run/standin.pem ]; then
-  openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=localhost" \
+  # A subject of its own, so that Mono's store never mixes it up with an earlier stand-in certificate.
+  openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj "/CN=localhost/O=PANRServ stand-in/OU=$(date +%s%N)" \
     -addext "subjectAltName=DNS:localhost" -keyout run/standin-key.pem -out run/standin.pem 2>/dev/null
 fi
 if ! cmp -s run/standin.pem /usr/local/share/ca-certificates/panrserv-standin.crt; then
