@@ -52,7 +52,7 @@ object UserJson(UserData user, bool images) => new
     user.Id, user.FirstName, user.LastName, user.MiddleInitial,
     UserImage = images && !user.NoImage ? data.PlaceholderImage : null
 };
-object DoorJson(Door door) => new { door.Id, door.Name, door.Model, door.MacAddress };
+object DoorJson(Door door) => new { door.Id, door.Name, door.Model, door.MacAddress, door.LockStatus, door.OpenStatus, door.IsConnected };
 object StatusJson(Door door) => new
 {
     AccessPointId = door.Id, AccessPointName = door.Name, door.LockStatus, door.OpenStatus, door.IsConnected,

@@ -116,7 +116,24 @@ namespace PANRServ.Tests
 
         public void SetText(string name, string text) => OnUi(() => Find<Control>(name).Text = text);
 
-        public void Click(string name) => OnUi(() => Find<Button>(name).PerformClick());
+        /// <summary>
+        /// Brings the control's tab to the front, as a user must before using it, and returns it.
+        /// </summary>
+        public Button Show(string name) => OnUi(() =>
+        {
+            var button = Find<Button>(name);
+            for (Control parent = button.Parent; parent != null; parent = parent.Parent)
+            {
+                if (parent is TabPage page) ((TabControl)page.Parent).SelectedTab = page;
+            }
+            return button;
+        });
+
+        public void Click(string name)
+        {
+            var button = Show(name);
+            OnUi(() => button.PerformClick());
+        }
 
         /// <summary>
         /// Clicks a button that prompts for text, answers the prompt (null cancels it) and waits
@@ -124,7 +141,8 @@ namespace PANRServ.Tests
         /// </summary>
         public void ClickAndAnswer(string name, string answer)
         {
-            var click = Form.BeginInvoke(new Action(() => Find<Button>(name).PerformClick()));
+            var button = Show(name);
+            var click = Form.BeginInvoke(new Action(() => button.PerformClick()));
             Form prompt = null;
             Assert.True(WaitFor(() => (prompt = OnUi(() => Application.OpenForms.OfType<MXPBridge.MessageBoxCp>().FirstOrDefault())) != null, 10));
             OnUi(() =>
@@ -172,6 +190,60 @@ namespace PANRServ.Tests
                     Encoding.UTF8.GetBytes(StandInData["User"] + ":" + StandInData["Password"]));
                 return JToken.Parse(client.DownloadString(StandInUrl + path));
             }
+        }
+
+        /// <summary>
+        /// Sends the requests one after another on one connection to the basic input port, as the
+        /// local system does, and returns each answer ("" when none came).
+        /// </summary>
+        public string[] Ask(params string[] requests) => AskWithin(25, requests);
+
+        /// <summary>
+        /// For a request that gets no answer: waits ten seconds for one.
+        /// </summary>
+        public string AskUnanswered(string request) => AskWithin(10, request).Single();
+
+        private string[] AskWithin(int seconds, params string[] requests)
+        {
+            using (var client = new TcpClient("127.0.0.1", InputPort))
+            {
+                var stream = client.GetStream();
+                return requests.Select(request =>
+                {
+                    var bytes = Encoding.GetEncoding(1252).GetBytes(request);
+                    stream.Write(bytes, 0, bytes.Length);
+                    return ReadAnswer(client, seconds);
+                }).ToArray();
+            }
+        }
+
+        public static string Logon(string request) => $"<LOGON><{InputUser}><{InputPass}>|{request}";
+
+        /// <summary>
+        /// Reads until the answer ends with its ACK, or nothing came in the seconds given, or nothing
+        /// more for three seconds.
+        /// </summary>
+        private static string ReadAnswer(TcpClient client, int seconds)
+        {
+            var answer = new StringBuilder();
+            var buffer = new byte[65536];
+            var quiet = Stopwatch.StartNew();
+            var total = Stopwatch.StartNew();
+            while (total.Elapsed < TimeSpan.FromSeconds(30) && !answer.ToString().EndsWith("<ACK>|") &&
+                   (answer.Length == 0 ? quiet.Elapsed < TimeSpan.FromSeconds(seconds) : quiet.Elapsed < TimeSpan.FromSeconds(3)))
+            {
+                if (client.Available > 0)
+                {
+                    var count = client.GetStream().Read(buffer, 0, buffer.Length);
+                    answer.Append(Encoding.GetEncoding(1252).GetString(buffer, 0, count));
+                    quiet.Restart();
+                }
+                else
+                {
+                    Thread.Sleep(50);
+                }
+            }
+            return answer.ToString();
         }
 
         public static bool WaitFor(Func<bool> condition, int seconds)

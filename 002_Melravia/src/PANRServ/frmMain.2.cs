@@ -816,7 +816,7 @@ namespace PANRServ
                     }
 
                     var userImages = _pureAccessFacade.GetUsersAndImages(usersToGetImagesFor.Select(user => user.Id).ToList(), false);
-                    foreach (var ui in userImages)
+                    foreach (var ui in userImages.Where(u => usersToGetImagesFor.Any(user => user.Id == u.Id)))
                     {
                         var filename = SaveUserImage(ui, checkBoxQuickUsersLogin.Checked);
                         // LastName and FirstName are trimmed without a null check, so a null name

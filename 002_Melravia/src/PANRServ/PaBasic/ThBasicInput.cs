@@ -458,7 +458,7 @@ namespace PANRServ.PaBasic
                     if (!long.TryParse( reqUserId, out id )) id = 0;
 
                     string resultMessage = (string)FrmMain.PanrServForm.Invoke(
-                                                FrmMain.PanrServForm.GetUsersWithImages,
+                                                FrmMain.PanrServForm.GetUserImages,
                                                 new object[] { id });
 
                     FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
