@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json;
+using PANRServ.PaSrvrConn;
 using Newtonsoft.Json.Linq;
 using Melravia.PureAccess.ADPod.Data;
 using Xunit;
@@ -37,6 +38,11 @@ namespace PANRServ.Tests
         public readonly int InputPort = FreePort();
         public readonly OutputListener Output = new OutputListener();
         public FrmMain Form { get; private set; }
+
+        /// <summary>
+        /// The Log tab as it stood once the program had started and subscribed.
+        /// </summary>
+        public string StartLog { get; private set; }
         private readonly Thread _uiThread;
 
         public RunningApp()
@@ -66,7 +72,6 @@ namespace PANRServ.Tests
             config.LocalConfig.InputImgPath = ImageFolder;
             config.LocalConfig.OutputPort = Output.Port.ToString();
             config.LocalConfig.LogLevel = "5";
-            config.LocalConfig.LogMaxBytes = "32767";
             config.SaveLocalConfig();
 
             // As Program.Main does before it creates the form, from the program's own configuration.
@@ -83,7 +88,8 @@ namespace PANRServ.Tests
             Assert.True(shown.Wait(TimeSpan.FromSeconds(90)), "FrmMain was not shown");
             Assert.True(WaitFor(() => LogText.Contains("RECEIVED: Websocket Stomp Message ... CONNECTED"), 30), "no websocket: " + LogText);
             // The four SUBSCRIBE frames follow CONNECT after three seconds.
-            Assert.True(WaitFor(() => Publish("access-points-connected", new { AccessPointId = 0 }) == 1, 15), "not subscribed");
+            Assert.True(WaitFor(() => Publish("access-points-connected", new { AccessPointId = 4 }) == 1, 15), "not subscribed");
+            StartLog = LogText;
         }
 
         /// <summary>
@@ -129,6 +135,17 @@ namespace PANRServ.Tests
             return button;
         });
 
+        /// <summary>
+        /// Raises a control's event as the user's action does, for example "OnLeave" when the
+        /// focus leaves a box.
+        /// </summary>
+        public void Raise(string name, string onEvent) => OnUi(() =>
+        {
+            var control = Find<Control>(name);
+            control.GetType().GetMethod(onEvent, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(EventArgs) }, null)
+                .Invoke(control, new object[] { EventArgs.Empty });
+        });
+
         public void Click(string name)
         {
             var button = Show(name);
@@ -136,20 +153,32 @@ namespace PANRServ.Tests
         }
 
         /// <summary>
-        /// Clicks a button that prompts for text, answers the prompt (null cancels it) and waits
-        /// until the click is handled.
+        /// Clicks a button, answers the dialogs it opens in turn (text for a prompt, where null
+        /// cancels it, or the caption of a message box's button) and waits until the click is handled.
         /// </summary>
-        public void ClickAndAnswer(string name, string answer)
+        public void ClickAndAnswer(string name, params string[] answers)
         {
             var button = Show(name);
             var click = Form.BeginInvoke(new Action(() => button.PerformClick()));
-            Form prompt = null;
-            Assert.True(WaitFor(() => (prompt = OnUi(() => Application.OpenForms.OfType<MXPBridge.MessageBoxCp>().FirstOrDefault())) != null, 10));
-            OnUi(() =>
+            foreach (var answer in answers)
             {
-                if (answer != null) prompt.Controls.Find("textBoxMain", true).Single().Text = answer;
-                ((Button)prompt.Controls.Find(answer != null ? "buttonOkay" : "buttonCancel", true).Single()).PerformClick();
-            });
+                Form dialog = null;
+                Assert.True(WaitFor(() => (dialog = OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible))) != null, 10), "no dialog for " + answer);
+                OnUi(() =>
+                {
+                    if (dialog is MXPBridge.MessageBoxCp)
+                    {
+                        if (answer != null) dialog.Controls.Find("textBoxMain", true).Single().Text = answer;
+                        ((Button)dialog.Controls.Find(answer != null ? "buttonOkay" : "buttonCancel", true).Single()).PerformClick();
+                    }
+                    else
+                    {
+                        dialog.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == answer).PerformClick();
+                    }
+                });
+                Assert.True(WaitFor(() => !OnUi(() => Application.OpenForms.Cast<Form>().Contains(dialog) && dialog.Visible), 10));
+            }
+            Assert.True(click.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(90)), "the click was not handled");
             Form.EndInvoke(click);
         }
 
@@ -268,6 +297,9 @@ namespace PANRServ.Tests
 
         public void Dispose()
         {
+            // Closed as after STOP: a relay still allowed to run would reconnect its websocket from
+            // the closing window's thread, and the test process would wait for it.
+            TcpClientThreadClass.AllowWebsocketToRun = false;
             OnUi(() => Form.Close());
             _uiThread.Join(TimeSpan.FromSeconds(10));
             Output.Dispose();
@@ -281,6 +313,7 @@ namespace PANRServ.Tests
     {
         public readonly int Port = RunningApp.FreePort();
         private readonly StringBuilder _received = new StringBuilder();
+        private readonly System.Collections.Concurrent.ConcurrentBag<TcpClient> _clients = new System.Collections.Concurrent.ConcurrentBag<TcpClient>();
         private TcpListener _listener;
 
         public OutputListener()
@@ -296,6 +329,7 @@ namespace PANRServ.Tests
         public void Start()
         {
             _listener = new TcpListener(IPAddress.Loopback, Port);
+            _listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _listener.Start();
             var listener = _listener;
             new Thread(() =>
@@ -305,6 +339,7 @@ namespace PANRServ.Tests
                     while (true)
                     {
                         var client = listener.AcceptTcpClient();
+                        _clients.Add(client);
                         new Thread(() => Read(client)) { IsBackground = true }.Start();
                     }
                 }
@@ -326,24 +361,36 @@ namespace PANRServ.Tests
                     lock (_received) _received.Append(Encoding.UTF8.GetString(buffer, 0, count));
                 }
             }
-            catch (IOException)
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
             {
             }
         }
 
+        public void Clear()
+        {
+            lock (_received) _received.Clear();
+        }
+
         /// <summary>
-        /// Waits for a received line that contains all the parts and returns it, or null.
+        /// Waits for a received line that contains all the parts and returns it (without its '|'),
+        /// or null.
         /// </summary>
         public string WaitForLine(int seconds, params string[] parts)
         {
             string line = null;
-            RunningApp.WaitFor(() => (line = Received.Split('|').FirstOrDefault(l => parts.All(l.Contains))) != null, seconds);
+            RunningApp.WaitFor(() => (line = Lines.FirstOrDefault(l => parts.All(l.Contains))) != null, seconds);
             return line;
         }
 
+        public string[] Lines => Received.Split('|').Where(line => line.Length > 0).ToArray();
+
+        /// <summary>
+        /// The local system goes away: the port closes and so does every connection to it.
+        /// </summary>
         public void Stop()
         {
             _listener.Stop();
+            while (_clients.TryTake(out var client)) client.Close();
         }
 
         public void Dispose()

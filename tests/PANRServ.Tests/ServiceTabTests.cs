@@ -41,7 +41,7 @@ namespace PANRServ.Tests
 
             _app.ClickAndAnswer("buttonPATestGetUser", "");
             Assert.Equal("", Output);
-            _app.ClickAndAnswer("buttonPATestGetUser", null);
+            _app.ClickAndAnswer("buttonPATestGetUser", (string)null);
             Assert.Equal("", Output);
         }
 

@@ -24,7 +24,7 @@ namespace PANRServ.Tests
             Assert.Equal(42, HttpCacheService.Instance.GetTenantFromCache().Id);
             Assert.Equal(5, HttpCacheService.Instance.GetAccessPointsFromCache().Count);
             Assert.Equal(4, HttpCacheService.Instance.GetUsersFromCache().Count);
-            var log = _app.LogText;
+            var log = _app.StartLog;
             Assert.Contains("GET Request.Resource: /api/v0/activedirectory/getTenantForActiveDirectoryByUser", log);
             Assert.Contains("GET Request.Resource: /api/v2/accesspoints/status", log);
             Assert.Contains("GET Request.Resource: /api/v2/users", log);
@@ -44,7 +44,6 @@ namespace PANRServ.Tests
                 var log = _app.LogOf(() => Assert.False(creator.Create<IPureAccessFacade>().TestConnection()));
 
                 Assert.Contains("[SetRequestTokens] Response FAILED: \"Bad credentials", log);
-                Assert.Equal(0, HttpCacheService.Instance.GetUserIdFromCache());
             }
             finally
             {

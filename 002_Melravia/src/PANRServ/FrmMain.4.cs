@@ -42,7 +42,15 @@ namespace PANRServ {
         filePath += "\\";
       }
       filePath += "timezone_json.txt";
-      Timezone timezone = JsonConvert.DeserializeObject< Timezone >(System.IO.File.ReadAllText( filePath ) );
+      Timezone timezone;
+      try {
+        timezone = JsonConvert.DeserializeObject< Timezone >(System.IO.File.ReadAllText( filePath ) );
+      } catch ( Exception ex ) {
+        LogUtil.Error( ex.Message, ex );
+        labelTZGrid_status.Text = "Read timezone_json.txt Exception: " + ex.Message;
+        UpdateStatLine( (int)LogType.Error, "Read timezone_json.txt Exception: " + ex.Message );
+        return;
+      }
       // Sized to the system zone list, but entries are filled only when the checkbox is set. Every
       // loop over tzAy is gated by the same check, so the null entries are never touched.
       PanrServTimeZone[] tzAy = new PanrServTimeZone[ TimeZoneInfo.GetSystemTimeZones().Count() ];
@@ -142,7 +150,6 @@ namespace PANRServ {
         LogUtil.Error( ex.Message, ex );
         UpdateStatLine( (int)LogType.Error, "Exception: " + ex.Message );
       }
-      string contents = System.IO.File.ReadAllText(filePath);
       for ( int rowIdx = 0; rowIdx < dataGridViewTimezoneMap.Rows.Count; rowIdx++ ) {
         if ( dataGridViewTimezoneMap.Rows[rowIdx].Cells[1].Value != null ) {
           string zoneLabel = (string)dataGridViewTimezoneMap.Rows[rowIdx].Cells[1].Value;

@@ -103,7 +103,7 @@ namespace PANRServ
                 // cache miss. An id found in neither place returns null instead of throwing.
                 var accessPoint = HttpCacheService.Instance
                         .GetAccessPointsFromCache()
-                        .FirstOrDefault(ap => ap.Id == accessPointId);
+                        ?.FirstOrDefault(ap => ap.Id == accessPointId);
                     if (accessPoint == null)
                 {
                     return _pureAccessFacade.GetAccessPoints(true)
@@ -161,6 +161,7 @@ namespace PANRServ
                 ComboBoxLogMaxBytesText = ensure_LogMaxBytes_txt(_configManager.LocalConfig.LogMaxBytes);
                 txtPureAccessPassword.Text = _txtPureAccessPasswordTextWas = _configManager.LocalConfig.PaPassword;
                 TextBoxLockXSecondsAfterAdmitText = _configManager.LocalConfig.LockXSecondsAfterAdmit;
+                textBoxLockXSecondsAfterAdmit_Leave(null, null);
                 // bool.Parse throws on anything other than "True" or "False". The outer catch then
                 // skips every assignment after this point, including the save-back block and
                 // SrvrLogDaysReady.

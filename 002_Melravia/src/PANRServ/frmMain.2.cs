@@ -556,9 +556,9 @@ namespace PANRServ
                 lock (_lockTextBoxLogFile)
                 {
                     // This runs inside _lockTextBoxLogFile so that two writers never append to the
-                    // file at once. The log day count, base directory and file name all come from
-                    // Program.
-                    RemoveOldLogFiles.AppTechLogfile(false, null, (timeStamp + message), "PANRServ", Program.SrvrLogDaysReady, Program.ThisBaseDir, Program.LogFileNameOnly, 30);
+                    // file at once. The log days come from the Log days box, the base directory
+                    // and file name from Program.
+                    RemoveOldLogFiles.AppTechLogfile(false, null, (timeStamp + message), "PANRServ", Program.SrvrLogDaysReady, Program.ThisBaseDir, Program.LogFileNameOnly, StringToInt32TrimAtCharIfFound(TextBoxSrvcLogDaysText, ','));
                 }
             }
             // The caret is moved to the end so the newest entry stays in view after the text is
