@@ -146,7 +146,11 @@ app.Map("/websocket/secure", async context =>
         while (subscriber.Socket.State == WebSocketState.Open)
         {
             var received = await subscriber.Socket.ReceiveAsync(buffer, CancellationToken.None);
-            if (received.MessageType == WebSocketMessageType.Close) break;
+            if (received.MessageType == WebSocketMessageType.Close)
+            {
+                await subscriber.Close();
+                break;
+            }
             frame.Append(Encoding.UTF8.GetString(buffer, 0, received.Count));
             if (!received.EndOfMessage) continue;
             await HandleFrame(subscriber, frame.ToString());
@@ -292,6 +296,22 @@ class Subscriber(WebSocket socket)
     private readonly SemaphoreSlim _sending = new(1, 1);
     public WebSocket Socket { get; } = socket;
     public ConcurrentDictionary<string, string> Destinations { get; } = new();
+
+    /// <summary>
+    /// Answers the client's close frame, which completes the closing handshake.
+    /// </summary>
+    public async Task Close()
+    {
+        await _sending.WaitAsync();
+        try
+        {
+            await Socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+        }
+        finally
+        {
+            _sending.Release();
+        }
+    }
 
     public async Task Send(string frame)
     {

@@ -173,6 +173,13 @@ namespace PANRServ.Tests
             _app.Click("buttonWsStartStop");
             Assert.Equal("START", _app.Text("buttonWsStartStop"));
             Assert.True(RunningApp.WaitFor(() => _app.LogText.Contains("WEBSOCKET STOPPED: (by user)."), 10));
+            // START only once the closed websocket has been handled, or it would reconnect it.
+            Assert.True(RunningApp.WaitFor(() =>
+            {
+                var log = _app.LogText;
+                return log.IndexOf(">>> ws.OnClose.Code", log.LastIndexOf("WEBSOCKET STOPPED", StringComparison.Ordinal), StringComparison.Ordinal) > 0;
+            }, 20));
+            Thread.Sleep(1000);
             Assert.True(RunningApp.WaitFor(() => _app.Publish("access-points-connected", new { AccessPointId = 4 }) == 0, 10));
 
             _app.Click("buttonWsStartStop");
