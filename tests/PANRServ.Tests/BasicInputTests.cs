@@ -19,9 +19,6 @@ namespace PANRServ.Tests
             _app = app;
         }
 
-        private string DoorState(long id) =>
-            (string)_app.StandIn("/api/v2/accesspoints/status?accessPointIds=" + id)[0]["LockStatus"];
-
         [Fact]
         public void WrongOrShortPassword_IsRefusedAndNothingIsSentBack()
         {
@@ -117,14 +114,14 @@ namespace PANRServ.Tests
         {
             var answers = _app.Ask(Logon("<UNLOCK><Lab Lock>|"));
             Assert.Equal("<ACK>|", answers[0]);
-            Assert.Equal("UNLOCKED", DoorState(3));
+            Assert.Equal("UNLOCKED", _app.DoorStatus(3));
 
             answers = _app.Ask(Logon("<LOCKDOWN><Lab Lock>|"), Logon("<RESETNORMAL><Lab Lock>|"));
             Assert.Equal(new[] { "<ACK>|", "<ACK>|" }, answers);
-            Assert.Equal("LOCKED", DoorState(3));
+            Assert.Equal("LOCKED", _app.DoorStatus(3));
 
             Assert.Equal("<ACK>|", _app.Ask(Logon("<ADMIT><Lab Lock>|")).Single());
-            Assert.Equal("OPEN", (string)_app.StandIn("/api/v2/accesspoints/status?accessPointIds=3")[0]["OpenStatus"]);
+            Assert.Equal("OPEN", _app.DoorStatus(3, "OpenStatus"));
         }
 
         [Fact]

@@ -275,6 +275,12 @@ namespace PANRServ.Tests
             return answer.ToString();
         }
 
+        /// <summary>
+        /// One status field of a door as the stand-in service holds it now.
+        /// </summary>
+        public string DoorStatus(long id, string field = "LockStatus") =>
+            (string)StandIn("/api/v2/accesspoints/status?accessPointIds=" + id)[0][field];
+
         public static bool WaitFor(Func<bool> condition, int seconds)
         {
             var watch = Stopwatch.StartNew();

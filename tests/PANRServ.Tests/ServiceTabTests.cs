@@ -18,9 +18,6 @@ namespace PANRServ.Tests
 
         private string Output => _app.Text("txtPureAccessOutput");
 
-        private string DoorState(long id) =>
-            (string)_app.StandIn("/api/v2/accesspoints/status?accessPointIds=" + id)[0]["LockStatus"];
-
         [Fact]
         public void GetTenant_ShowsTheTenant()
         {
@@ -74,15 +71,15 @@ namespace PANRServ.Tests
         {
             _app.ClickAndAnswer("buttonTestUnlock", "2");
             Assert.Equal("Successful 'Unlock' of 2", Output);
-            Assert.Equal("UNLOCKED", DoorState(2));
+            Assert.Equal("UNLOCKED", _app.DoorStatus(2));
 
             _app.ClickAndAnswer("buttonTestLockdown", "2");
             Assert.Equal("Successful 'LockDown' of 2", Output);
-            Assert.Equal("LOCKDOWN", DoorState(2));
+            Assert.Equal("LOCKDOWN", _app.DoorStatus(2));
 
             _app.ClickAndAnswer("buttonTestSetnormal", "2");
             Assert.Equal("Successful 'SetNormal' of 2", Output);
-            Assert.Equal("LOCKED", DoorState(2));
+            Assert.Equal("LOCKED", _app.DoorStatus(2));
 
             _app.ClickAndAnswer("buttonTestAdmit", "2");
             Assert.Equal("Successful 'Admit' of 2", Output);
