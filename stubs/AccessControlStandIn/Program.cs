@@ -65,8 +65,12 @@ app.MapPost("/api/v0/authentication/pingPureAccessForPanrServ",
     () => UserJson(data.Users.Single(user => user.Id == data.SignedInUserId), false));
 app.MapGet("/api/v0/activedirectory/getTenantForActiveDirectoryByUser", () => data.Tenant);
 
-app.MapGet("/api/v2/users", (int? limit, int? offset, bool? includeImages) =>
-    data.Users.Skip(offset ?? 0).Take(limit ?? 500).Select(user => UserJson(user, includeImages == true)));
+// Given userIds (comma-separated), the page is those users; the caller sends one slice of ids per page.
+app.MapGet("/api/v2/users", (int? limit, int? offset, bool? includeImages, string? userIds) =>
+    (string.IsNullOrEmpty(userIds)
+        ? data.Users.Skip(offset ?? 0)
+        : data.Users.Where(user => userIds.Split(',').Select(long.Parse).Contains(user.Id)))
+    .Take(limit ?? 500).Select(user => UserJson(user, includeImages == true)));
 app.MapGet("/api/v2/users/{id:long}", (long id, bool? includeImages) =>
     data.Users.FirstOrDefault(user => user.Id == id) is { } user ? Results.Json(UserJson(user, includeImages == true), json) : Results.NotFound());
 

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Melravia.PureAccess.ADPod.Core;
+using Melravia.PureAccess.ADPod.Core.PureAccess;
 using Xunit;
 using static PANRServ.Tests.RunningApp;
 
@@ -83,7 +86,16 @@ namespace PANRServ.Tests
             Assert.Equal("already here", File.ReadAllText(kept));
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(Path.Combine(_app.ImageFolder, "102.jpg")).Take(2));
             Assert.False(File.Exists(Path.Combine(_app.ImageFolder, "103.jpg")));
+            Assert.Contains("<ALL USERWITHIMAGE><Cole><><><103><103.jpg>|", answer);
             Assert.EndsWith("<END ALL USERWITHIMAGE>|<ACK>|", answer);
+        }
+
+        [Fact]
+        public void UsersAndImages_AreFetchedForTheGivenIdsOnly()
+        {
+            var users = new Creator().Create<IPureAccessFacade>().GetUsersAndImages(new List<long> { 102, 103 });
+
+            Assert.Equal(new long[] { 102, 103 }, users.Select(user => user.Id));
         }
 
         [Fact]

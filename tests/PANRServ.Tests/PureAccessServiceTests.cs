@@ -37,6 +37,17 @@ namespace PANRServ.Tests
         }
 
         [Fact]
+        public void GetUsersAndImages_RequestsEverySliceOfIdsEvenAfterAShortPage()
+        {
+            _dao.Users = Enumerable.Range(1, 120).Where(i => i != 3).Select(i => new { Id = i, FirstName = "F" + i }).ToList<object>();
+
+            var users = InitializeService().GetUsersAndImages(Enumerable.Range(1, 120).Select(i => (long)i).ToList());
+
+            Assert.Equal(119, users.Count);
+            Assert.Equal(new[] { 50, 50, 20 }, _dao.UserIdSlices);
+        }
+
+        [Fact]
         public void GetAccessPoints_KeepsOwnAndWirelessDoorsAndAppliesStatusesInChunks()
         {
             _dao.AccessPoints = Enumerable.Range(1, 600)
@@ -57,6 +68,7 @@ namespace PANRServ.Tests
             public List<object> Users = new List<object>();
             public List<object> AccessPoints = new List<object>();
             public readonly List<int> UserOffsets = new List<int>();
+            public readonly List<int> UserIdSlices = new List<int>();
             public readonly List<List<long>> StatusRequests = new List<List<long>>();
 
             private static IRestResponse Ok(object body) =>
@@ -68,6 +80,12 @@ namespace PANRServ.Tests
             {
                 UserOffsets.Add(offset);
                 return Page(Users, offset);
+            }
+
+            public IRestResponse GetUsersAndImages(int offset, List<long> userIds, bool invalidateCache = false)
+            {
+                UserIdSlices.Add(userIds.Count);
+                return Ok(Users.Where(user => userIds.Contains((long)Newtonsoft.Json.Linq.JObject.FromObject(user)["Id"])));
             }
 
             public IRestResponse GetAccessPoints(int offset, List<long> accessPointIds, bool invalidateCache = false) => Page(AccessPoints, offset);
@@ -82,7 +100,6 @@ namespace PANRServ.Tests
             public IRestResponse GetTenant(bool invalidateCache = false) => throw new System.NotSupportedException();
             public IRestResponse GetUser(long userId, bool invalidateCache = false) => throw new System.NotSupportedException();
             public IRestResponse GetUserAndImage(long userId, bool invalidateCache = false) => throw new System.NotSupportedException();
-            public IRestResponse GetUsersAndImages(int offset, List<long> userIds, bool invalidateCache = false) => throw new System.NotSupportedException();
             public IRestResponse GetAccessPoint(long accessPointId, bool invalidateCache = false) => throw new System.NotSupportedException();
             public IRestResponse Admit(long accessPointId) => throw new System.NotSupportedException();
             public IRestResponse Unlock(long accessPointId) => throw new System.NotSupportedException();

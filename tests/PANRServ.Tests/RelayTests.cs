@@ -65,7 +65,7 @@ namespace PANRServ.Tests
             Activity("NormalReset", 1, "2026-12-10T15:00:00Z", "Central Time |America/Chicago");
             Activity("DeclineNoBadge", 1, "2026-12-10T15:00:00Z", "Central Time |America/Chicago");
             Activity("Doorbell", 1, "2026-12-10T15:00:00Z", "Central Time |America/Chicago");
-            // Not in the table: 48 hours are added. EST is a system zone, in daylight saving in July.
+            // Not in the table: this computer's standard offset is added. EST is a system zone, in daylight saving in July.
             Activity("Unlock", 2, "2026-07-10T15:00:00Z", "Martian Time |Mars/Olympus");
             Activity("Unlock", 4, "2026-07-10T15:00:00Z", "EST |America/New_York");
 
@@ -74,8 +74,9 @@ namespace PANRServ.Tests
             Assert.NotNull(_app.Output.WaitForLine(30, "<NORMAL RESET><Front Door><101>"));
             Assert.NotNull(_app.Output.WaitForLine(30, "<REJECT><Front Door><101>"));
             Assert.NotNull(_app.Output.WaitForLine(30, "<DOORBELL><Front Door><101>"));
-            Assert.Equal(Stamp(new DateTime(2026, 7, 12, 15, 0, 0)) + "<UNLOCKED><Back Door><101>", _app.Output.WaitForLine(30, "<Back Door>"));
-            Assert.Equal(Stamp(new DateTime(2026, 7, 12, 16, 0, 0)) + "<UNLOCKED><Server Room><101>", _app.Output.WaitForLine(30, "<Server Room>"));
+            var standard = TimeZoneInfo.Local.BaseUtcOffset;
+            Assert.Equal(Stamp(new DateTime(2026, 7, 10, 15, 0, 0).Add(standard)) + "<UNLOCKED><Back Door><101>", _app.Output.WaitForLine(30, "<Back Door>"));
+            Assert.Equal(Stamp(new DateTime(2026, 7, 10, 16, 0, 0).Add(standard)) + "<UNLOCKED><Server Room><101>", _app.Output.WaitForLine(30, "<Server Room>"));
         }
 
         [Fact]

@@ -25,17 +25,21 @@ namespace PANRServ.Tests
             File.WriteAllText(Path.Combine(dir, Dated(today.AddDays(-31))), "old");
             File.WriteAllText(Path.Combine(dir, Dated(today.AddDays(-30))), "kept");
             File.WriteAllText(Path.Combine(dir, "PANRServ-notes.log"), "other");
+            File.WriteAllText(Path.Combine(dir, "PANRServ-notes-0001.log"), "other, with a dated name's length");
             RemoveOldLogFiles.CurrentLogFileName = "";
 
             Assert.True(RemoveOldLogFiles.AppTechLogfile(false, null, "first line\n", "PANRServ", true, dir, "PANRServ.log", 30));
             Assert.True(RemoveOldLogFiles.AppTechLogfile(false, null, "second line\n", "PANRServ", true, dir, "PANRServ.log", 30));
+            // Before the settings are loaded, entries are written without removing old files.
+            Assert.True(RemoveOldLogFiles.AppTechLogfile(false, null, "third line\n", "PANRServ", false, dir, "PANRServ.log", 30));
 
             Assert.False(File.Exists(Path.Combine(dir, Dated(today.AddDays(-31)))));
             Assert.True(File.Exists(Path.Combine(dir, Dated(today.AddDays(-30)))));
             Assert.True(File.Exists(Path.Combine(dir, "PANRServ-notes.log")));
+            Assert.True(File.Exists(Path.Combine(dir, "PANRServ-notes-0001.log")));
             var written = File.ReadAllText(Path.Combine(dir, Dated(today)));
             Assert.Contains("logfilesDeleted=1", written);
-            Assert.EndsWith("first line\nsecond line\n", written);
+            Assert.EndsWith("first line\nsecond line\nthird line\n", written);
         }
     }
 }

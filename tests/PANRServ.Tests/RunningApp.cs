@@ -303,9 +303,6 @@ namespace PANRServ.Tests
 
         public void Dispose()
         {
-            // Closed as after STOP: a relay still allowed to run would reconnect its websocket from
-            // the closing window's thread, and the test process would wait for it.
-            TcpClientThreadClass.AllowWebsocketToRun = false;
             OnUi(() => Form.Close());
             _uiThread.Join(TimeSpan.FromSeconds(10));
             Output.Dispose();

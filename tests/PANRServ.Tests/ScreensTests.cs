@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Melravia.PureAccess.ADPod.Data;
 using Newtonsoft.Json.Linq;
@@ -177,6 +178,20 @@ namespace PANRServ.Tests
                 _app.OnUi(() => _app.Find<CheckBox>(box).Checked = was);
                 Assert.Equal(was, flag());
             }
+
+            // A changed password asks for a restart and shows neither the old nor the new one.
+            var password = _app.Text("txtPureAccessPassword");
+            _app.SetText("txtPureAccessPassword", "typed-new-pass");
+            var leave = _app.Form.BeginInvoke(new Action(() => _app.Raise("txtPureAccessPassword", "OnLeave")));
+            Form dialog = null;
+            Assert.True(RunningApp.WaitFor(() => (dialog = _app.OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != _app.Form && f.Visible))) != null, 10));
+            var shown = _app.OnUi(() => (string)dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog));
+            _app.OnUi(() => dialog.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "OK").PerformClick());
+            Assert.True(leave.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(10)));
+            _app.SetText("txtPureAccessPassword", password);
+            Assert.Contains("Please restart this application", shown);
+            Assert.DoesNotContain(password, shown);
+            Assert.DoesNotContain("typed-new-pass", shown);
 
             // The websocket address follows the service URL typed after the start, with or without its port.
             var url = _app.Text("pureAccessUrlText");

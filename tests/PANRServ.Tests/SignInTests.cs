@@ -1,3 +1,6 @@
+using System;
+using System.Net;
+using System.Threading.Tasks;
 using Melravia.PureAccess.ADPod.Core;
 using Melravia.PureAccess.ADPod.Core.PureAccess;
 using Melravia.PureAccess.ADPod.Data;
@@ -50,6 +53,36 @@ namespace PANRServ.Tests
                 Assert.True(new Creator().Create<IPureAccessFacade>().TestConnection());
             }
             Assert.Equal(7, HttpCacheService.Instance.GetUserIdFromCache());
+        }
+
+        [Fact]
+        public void PlainHttpUrl_IsRefusedAndLaterRequestsCarryNoCredentials()
+        {
+            var listener = new HttpListener();
+            var port = RunningApp.FreePort();
+            listener.Prefixes.Add($"http://localhost:{port}/");
+            listener.Start();
+            try
+            {
+                var creator = new Creator();
+                var httpConfig = creator.Create<ILocalConfigDao>();
+                httpConfig.LocalConfig.PaUrl = $"http://localhost:{port}";
+                creator.Container.RegisterInstance(httpConfig);
+                var dao = creator.Create<IPureAccessDao>();
+                Assert.False(dao.SetRequestTokens("test"));
+
+                var admit = Task.Run(() => dao.Admit(1));
+                var context = listener.GetContextAsync();
+                Assert.True(context.Wait(TimeSpan.FromSeconds(20)));
+                Assert.Null(context.Result.Request.Headers["Authorization"]);
+                context.Result.Response.StatusCode = 404;
+                context.Result.Response.Close();
+                Assert.ThrowsAny<Exception>(() => admit.GetAwaiter().GetResult());
+            }
+            finally
+            {
+                listener.Close();
+            }
         }
     }
 }

@@ -16,7 +16,7 @@ namespace PANRServ.Tests
         }
 
         [Fact]
-        public void Deserialize_ReadsFrameAndDropsHeadersWithSeveralColons()
+        public void Deserialize_ReadsFrameAndSplitsHeadersAtTheFirstColon()
         {
             var frame = "MESSAGE\r\ndestination:/topic/tenant-7-access-points-activity\r\ntime:12:30\r\n\r\n{\"Id\":1}\n\0";
 
@@ -24,7 +24,7 @@ namespace PANRServ.Tests
 
             Assert.Equal("MESSAGE", message.Command);
             Assert.Equal("/topic/tenant-7-access-points-activity", message["destination"]);
-            Assert.Equal(string.Empty, message["time"]);
+            Assert.Equal("12:30", message["time"]);
             Assert.Equal("{\"Id\":1}", message.Body);
         }
 

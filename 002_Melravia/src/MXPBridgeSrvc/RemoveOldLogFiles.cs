@@ -24,6 +24,8 @@ namespace MXPBridgeSrvc
         public static string LogFileDir = null;
 
         private static int logTested = 0;
+
+        private static readonly Object logLock = new Object();
     
         /// <summary>
         /// Appends one entry to today's log file and returns true only if it was written. When
@@ -34,7 +36,6 @@ namespace MXPBridgeSrvc
                                      bool srvrLogDaysReady, string thisBaseDir, string logFileNameOnly, int srvcLogDays)
         {
             StreamWriter outFile = null;
-            var logLock = new Object();
 
             string src = "";
             if (source != null)
@@ -107,6 +108,11 @@ namespace MXPBridgeSrvc
                         {
                             LogUtil.Error(exc.Message, exc);
                         }
+                    }
+                    else
+                    {
+                        var errMsg = "no error";
+                        outFile = OpenStreamWriterForLog(thisBaseDir, logFileNameOnly, true, ref errMsg);
                     }
                     // A null writer means the file could not be opened, so the entry is dropped
                     // and false is returned.
@@ -207,11 +213,12 @@ namespace MXPBridgeSrvc
                     {
                         string yearmonthday = file.Name.Substring(fileName.Length + 1, 10);
                         // With the "1" prefix, "2015" parses as 12015 and becomes 2015, and "05"
-                        // parses as 105 and becomes 5. A part that does not parse gives year 1900,
-                        // or 1 for month or day.
-                        year = StrToInt("1" + yearmonthday.Substring(0, 4), 11900) - 10000;
-                        month = StrToInt("1" + yearmonthday.Substring(5, 2), 101) - 100;
-                        day = StrToInt("1" + yearmonthday.Substring(8, 2), 101) - 100;
+                        // parses as 105 and becomes 5. A part that does not parse gives -1, and
+                        // the file, which is no dated log, is skipped.
+                        year = StrToInt("1" + yearmonthday.Substring(0, 4), 9999) - 10000;
+                        month = StrToInt("1" + yearmonthday.Substring(5, 2), 99) - 100;
+                        day = StrToInt("1" + yearmonthday.Substring(8, 2), 99) - 100;
+                        if (year < 0 || month < 0 || day < 0) continue;
                         // An out-of-range month or day throws here, and the catch ends the scan.
                         var logDate = new DateTime(year, month, day);
                         var toDay = DateTime.Now;

@@ -86,7 +86,7 @@ namespace PANRServ
                             // cloud again.
                             if (!string.IsNullOrEmpty(user.UserImage))
                             {
-                                Base64ToImage(user.UserImage).Save(imagePath, ImageFormat.Jpeg);
+                                using (var image = Base64ToImage(user.UserImage)) image.Save(imagePath, ImageFormat.Jpeg);
                                 LogUtil.Info("Saved user image successfully to " + imagePath);
                             }
                         }
@@ -147,6 +147,7 @@ namespace PANRServ
                         var image = Base64ToImage(user.UserImage);
                         LogUtil.Info($"Saving user image for user {user.Id} img {user.UserImage}");
                         image.Save(imagePath, ImageFormat.Jpeg);
+                        image.Dispose();
                     }
                 }
                 catch (Exception ex)
@@ -185,8 +186,8 @@ namespace PANRServ
         }
 
         /// <summary>
-        /// Door commands return "&lt;ACK&gt;|" once the facade call returns without throwing,
-        /// whatever the HTTP status was. An exception gives "&lt;?&gt;|". Each command has its own
+        /// Door commands return "&lt;ACK&gt;|" once the facade call returns without throwing, which
+        /// it does only for HTTP status 200 or 202. An exception gives "&lt;?&gt;|". Each command has its own
         /// lock, so different commands can run at the same time, while repeats of one command queue
         /// up.
         /// </summary>

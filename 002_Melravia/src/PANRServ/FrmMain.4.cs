@@ -151,7 +151,7 @@ namespace PANRServ {
         UpdateStatLine( (int)LogType.Error, "Exception: " + ex.Message );
       }
       for ( int rowIdx = 0; rowIdx < dataGridViewTimezoneMap.Rows.Count; rowIdx++ ) {
-        if ( dataGridViewTimezoneMap.Rows[rowIdx].Cells[1].Value != null ) {
+        if ( !string.IsNullOrEmpty( dataGridViewTimezoneMap.Rows[rowIdx].Cells[1].Value as string ) ) {
           string zoneLabel = (string)dataGridViewTimezoneMap.Rows[rowIdx].Cells[1].Value;
           string tzOffsetLine = null;
           for ( int tzOffsetIdx = 0; tzOffsetIdx < tzOffsets.Count; tzOffsetIdx++ ) {

@@ -400,8 +400,7 @@ namespace PANRServ
                 _changedCredentialsDialogResult =
                     MessageBox.Show("You changed the login credentials..." + Environment.NewLine +
                     "(1) Click 'Save Settings' button, then" + Environment.NewLine +
-                    "(2) Please restart this application" + Environment.NewLine +
-                    "'" + txtPureAccessUsername.Text + "' != '" + _txtPureAccessPasswordTextWas + "'",
+                    "(2) Please restart this application",
                     "Changed Credentials", MessageBoxButtons.OKCancel);
             }
         }

@@ -819,9 +819,8 @@ namespace PANRServ
                     foreach (var ui in userImages.Where(u => usersToGetImagesFor.Any(user => user.Id == u.Id)))
                     {
                         var filename = SaveUserImage(ui, checkBoxQuickUsersLogin.Checked);
-                        // LastName and FirstName are trimmed without a null check, so a null name
-                        // throws and the whole reply becomes "<?>|".
-                        outputText.Append($"<{strCurentLocalDate}><{strCurentLocalTime}><{ForPanrServ.QuickReqUsersTag}><{ui.LastName.Trim()}><{ui.FirstName.Trim()}><><{ui.Id}><{filename}>|");
+                        // A missing name is sent as an empty field.
+                        outputText.Append($"<{strCurentLocalDate}><{strCurentLocalTime}><{ForPanrServ.QuickReqUsersTag}><{ui.LastName?.Trim()}><{ui.FirstName?.Trim()}><><{ui.Id}><{filename}>|");
                     }
 
                     outputText.Append($"<END {ForPanrServ.QuickReqUsersTag}>|<ACK>|");

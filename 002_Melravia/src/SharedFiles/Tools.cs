@@ -19,17 +19,24 @@ namespace SharedFiles
             p.StartInfo.FileName = "Notepad.exe";
             p.StartInfo.Arguments = pathAndFileName;
             p.Start();
+            p.Dispose();
         }
 
         /// <summary>
         /// Saves the bitmap as a JPEG at quality 50. Returns false with errMessage set when the
-        /// bitmap is null or saving throws. errMessage is left unchanged on success.
+        /// bitmap is null, the file exists and overwriteIfExists is false, or saving throws.
+        /// errMessage is left unchanged on success.
         /// </summary>
         public static bool BitmapToJpgFile(Bitmap myBitmap, string pathAndJpgName, bool overwriteIfExists, ref string errMessage)
         {
             if (myBitmap == null)
             {
                 errMessage = "myBitmap == null";
+                return false;
+            }
+            if (!overwriteIfExists && System.IO.File.Exists(pathAndJpgName))
+            {
+                errMessage = "File exists: " + pathAndJpgName;
                 return false;
             }
             try

@@ -119,7 +119,7 @@ namespace PANRServ.PaBasic
                     }
                     finally
                     {
-                        ThBasicInputTcp.ListeningThreadAvaiableAyCount--;
+                        System.Threading.Interlocked.Decrement(ref ThBasicInputTcp.ListeningThreadAvaiableAyCount);
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, string.Format("Thread_Count = {0}"
                             , ThBasicInputTcp.ListeningThreadAvaiableAyCount));
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1,

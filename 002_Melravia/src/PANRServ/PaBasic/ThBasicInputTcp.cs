@@ -84,6 +84,7 @@ namespace PANRServ.PaBasic
             }
 
             IPv6MainThread?.Abort();
+            _listener?.Stop();
         }
 
         public void Pv6Main(object thBasicInputTcpParameters)
@@ -164,6 +165,7 @@ namespace PANRServ.PaBasic
                             FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Debug,
                                 "Removing socket");
                             _listenerSocketList.Remove(listenerSocket);
+                            listenerSocket.Close();
                             break;
                         }
                         else if (listenerSocket.Poll(0, SelectMode.SelectRead))
@@ -182,7 +184,7 @@ namespace PANRServ.PaBasic
                                     Console.WriteLine("Client CONNECTING NOW. View Console for test output...");
                                     ListeningThreadAy[findAvailable_listening_threadIndex] =
                                         new Thread(thBInput_ThreadFunc);
-                                    FrmMain.ToolStripStatusLabelReqThCount++;
+                                    Interlocked.Increment(ref FrmMain.ToolStripStatusLabelReqThCount);
                                     FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.SetStatusLabel, 1,
                                         FrmMain.ToolStripStatusLabelReqThCount.ToString());
 
@@ -191,7 +193,7 @@ namespace PANRServ.PaBasic
                                         AcmParserFunctionSocket = listenerSocket,
                                         ThreadArrayIndex = findAvailable_listening_threadIndex
                                     };
-                                    ListeningThreadAvaiableAyCount++;
+                                    Interlocked.Increment(ref ListeningThreadAvaiableAyCount);
                                     // Marking the slot busy before Start keeps the next search
                                     // from handing the same slot to another client.
                                     ListeningThreadAvaiableAy[findAvailable_listening_threadIndex] = false;
@@ -226,7 +228,7 @@ namespace PANRServ.PaBasic
             z.ThreadRun(thBasicInputParameters);
             // The guard keeps the displayed count from going below zero.
             if (FrmMain.ToolStripStatusLabelReqThCount > 0)
-                FrmMain.ToolStripStatusLabelReqThCount--;
+                Interlocked.Decrement(ref FrmMain.ToolStripStatusLabelReqThCount);
             FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.SetStatusLabel, 1,
                 FrmMain.ToolStripStatusLabelReqThCount.ToString());
         }

@@ -99,13 +99,14 @@ public class TcpClientThreadClass
     }
 
     /// <summary>
-    /// Creates a new client, stream, reader and writer each time without closing the earlier ones.
-    /// Any failure is returned as false with a message and is never thrown.
+    /// Closes the earlier client, reader and writer, then creates a new client, stream, reader and
+    /// writer. Any failure is returned as false with a message and is never thrown.
     /// </summary>
     private bool Connect(string ipAddress, int port, out string erMessage)
     {
         try
         {
+            CloseTcpClient();
             _client = new TcpClient(ipAddress, port);
             _stream = _client.GetStream();
             _streamReader = new StreamReader(_stream);
@@ -158,6 +159,7 @@ public class TcpClientThreadClass
     {
         var wsOnClose = false;
         var wsOnError = false;
+        var wsClosedHere = false;
         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "StartGettingMessages(BEGIN)");
         var pingAt = DateTime.Now.AddSeconds(10);
 
@@ -243,10 +245,11 @@ public class TcpClientThreadClass
                         var webSocket = sender as WebSocket;
                         if (webSocket != null)
                         {
-                            // When the user has stopped the relay, no reconnect is tried.
-                            // Otherwise this thread sleeps 30 seconds and then reconnects this
-                            // same socket once. The main loop also sees wsOnClose and leaves.
-                            if (!AllowWebsocketToRun) return;
+                            // When the user has stopped the relay, or this method closed the
+                            // socket itself, no reconnect is tried. Otherwise this thread sleeps
+                            // 30 seconds and then reconnects this same socket once. The main loop
+                            // also sees wsOnClose and leaves.
+                            if (!AllowWebsocketToRun || wsClosedHere) return;
                             FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "Attempting to reconnect websocket every 30 seconds.");
                             Thread.Sleep(30 * 1000);
                             webSocket.Connect();
@@ -333,15 +336,15 @@ public class TcpClientThreadClass
                 FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "SUCCESS");
                 ReopenWebsocket = DateTime.Now.AddSeconds(ReopenWebsocketEveryXSeconds);
 
-                // Keeps running while either the app is not closing or the user still allows the
-                // websocket. Closing the app alone is not enough to stop the loop while
-                // AllowWebsocketToRun is true.
-                while (!FrmMain.AppClosing || AllowWebsocketToRun)
+                // Keeps running until the app closes. A stop by the user is handled inside the
+                // loop, which logs it and leaves.
+                while (!FrmMain.AppClosing)
                 {
                     bool wsIsAlive;
 
                     // Test to verify client to server output is working.
                     if (MessageForOutputPort != null)
+                    lock (_wsOnMessageLock)
                     {
                         if (!IsTcpClientConnected())
                         {
@@ -384,6 +387,7 @@ public class TcpClientThreadClass
                         {
                             FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"WEBSOCKET RESTARTING(b): (Every {ReopenWebsocketEveryXSeconds} seconds).");
                         }
+                        wsClosedHere = true;
                         ws.Close();
                         break;
                     }
@@ -391,7 +395,9 @@ public class TcpClientThreadClass
                     // Sends at most one due delayed message per pass of the inner for loop, and
                     // repeats until a pass sends none. RemoveAt followed by break avoids skipping
                     // the next entry after the removal. Messages only go out while _streamWriter
-                    // exists, and they are kept in the list until it does.
+                    // exists, and they are kept in the list until it does. The lock keeps the
+                    // event handlers from adding to the list or writing meanwhile.
+                    lock (_wsOnMessageLock)
                     while (true)
                     {
                         var sentMessage = false;
@@ -449,6 +455,7 @@ public class TcpClientThreadClass
             }
             finally
             {
+                wsClosedHere = true;
                 ws.Close();
             }
         }
@@ -489,15 +496,19 @@ public class TcpClientThreadClass
                         AccessPoint accessPoint = (AccessPoint)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.FindAccessPointByIdDlgt, accessPointStatus.AccessPointId);
                         Tenant tenant = HttpCacheService.Instance.GetTenantFromCache();
                         failureContext = "failed to build \"messageOut\"";
-                        // accessPoint can be null when the id is unknown, and its Name then
-                        // throws. The catch below then closes the TCP client.
-                        messageOutServerConnection = $"{DateAndTime(DateTime.Now)}<onConnectedStatus><{accessPoint.Name}><{accessPointStatus.IsConnected}><{tenant.Id}>|";
+                        // accessPoint is null when the id is unknown, and the door field is then
+                        // empty.
+                        messageOutServerConnection = $"{DateAndTime(DateTime.Now)}<onConnectedStatus><{accessPoint?.Name}><{accessPointStatus.IsConnected}><{tenant.Id}>|";
+                    }
+                    else
+                    {
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Failed to deserialize connected status");
+                        return "Failed to deserialize connected status";
                     }
                     failureContext = "failed after build of \"messageOut\"";
                 }
 
-                // Index 2 or 3 of the disregard setting blocks onConnectedStatus lines. A null
-                // accessPointStatus sends the previous message again.
+                // Index 2 or 3 of the disregard setting blocks onConnectedStatus lines.
                 if (FrmMain.CbDisregardMsgSelectedIdx != 2 && FrmMain.CbDisregardMsgSelectedIdx != 3)
                 {
                     failureContext = "failed to send to integrated system: \"messageOut\" of " + (messageOutServerConnection ?? "null");
@@ -559,7 +570,7 @@ public class TcpClientThreadClass
                     if (numRetriesAvailable == numberOfRetries)
                     {
                         failureContext = "failed to build \"messageOut\"";
-                        messageOutServerConnection = $"{DateAndTime(DateTime.Now)}<DOORSTATUS><{accessPoint.Name}><{(accessPointStatus.OpenStatus != null ? accessPointStatus.OpenStatus.ToUpper() : "NULL")}><{accessPointStatus.LockStatus}><AREA><doorarea:{accessPointStatus.AccessPointId}>|";
+                        messageOutServerConnection = $"{DateAndTime(DateTime.Now)}<DOORSTATUS><{accessPoint?.Name}><{(accessPointStatus.OpenStatus != null ? accessPointStatus.OpenStatus.ToUpper() : "NULL")}><{accessPointStatus.LockStatus}><AREA><doorarea:{accessPointStatus.AccessPointId}>|";
                         if (_streamWriter != null)
                         {
                             _streamWriter.Write(messageOutServerConnection);
@@ -631,7 +642,7 @@ public class TcpClientThreadClass
                     failureContext = "failed preparation to build \"messageOut\"";
                     // The result of the ?. chain is null both when alert is null and when the
                     // alert has no type. A null alert then stops at the deserialize check below.
-                    var eventType = alert?.Type.Name.ToUpper();
+                    var eventType = alert?.Type?.Name?.ToUpper();
                     switch (eventType)
                     {
                         case null:
@@ -655,7 +666,7 @@ public class TcpClientThreadClass
                                 // seconds after a REX alert. The main loop sends it once that time
                                 // has passed.
                                 var sendAt = DateTime.Now.AddSeconds(FrmMain.TbLockXSecondsAfterAdmit); 
-                                var messageToSendAt = $"{DateAndTime(sendAt)}<{"NORMAL RESET".ToUpper()}><{accessPoint.Name}><{id}>|"; 
+                                var messageToSendAt = $"{DateAndTime(sendAt)}<{"NORMAL RESET".ToUpper()}><{accessPoint?.Name}><{id}>|"; 
                                 MessageToSendAtList.Add(new MessageToSendAt(sendAt, messageToSendAt));
                             }
                             
@@ -694,7 +705,7 @@ public class TcpClientThreadClass
                         return "Failed to deserialize alert";
                     }
 
-                    messageOutServerConnection = DateAndTime(eventTime) + "<" + eventType.ToUpper() + "><" + accessPoint.Name + ">|";
+                    messageOutServerConnection = DateAndTime(eventTime) + "<" + eventType.ToUpper() + "><" + accessPoint?.Name + ">|";
                 }
                 failureContext = "failed to send to integrated system: \"messageOut\" of " + (messageOutServerConnection ?? "null");
                 _streamWriter?.Write(messageOutServerConnection);
@@ -752,7 +763,7 @@ public class TcpClientThreadClass
 
                     AccessPoint accessPoint = (AccessPoint)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.FindAccessPointByIdDlgt, eventMessage.AccessPointId);
                     failureContext = "failed preparation to build \"messageOut\"";
-                    var ap = accessPoint.Name;
+                    var ap = accessPoint?.Name;
                     if (ap == null) ap = "null";
                     else if (ap.Trim().Length == 0) ap = "empty";
 
@@ -826,10 +837,9 @@ public class TcpClientThreadClass
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, _dbugTz2, "Received: " + eventTime.ToShortDateString() + " " + eventTime.ToLongTimeString());
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, _dbugTz2, "Received: " + eventMessage.TimezoneId);
 
-                        // 48 is returned when the label is not found, and it is then added to the
-                        // event time below. An unknown zone therefore shifts the event two days
-                        // ahead.
-                        double hourDiffGreenwich_Default = 48;
+                        // A label not in the table, or no table, takes this computer's
+                        // standard-time offset.
+                        double hourDiffGreenwich_Default = TimeZoneInfo.Local.BaseUtcOffset.TotalHours;
                         double hourDiffGreenwich_FromData = GetTimezoneTabHours(timezoneId, hourDiffGreenwich_Default);
                         
                         double hourDiffGreenwichAdd = hourDiffGreenwich_FromData;

@@ -101,7 +101,8 @@ namespace Melravia.PureAccess.ADPod.Data
 
         /// <summary>
         /// The limit follows includeImages, so the offset step a caller uses must match: 50 with
-        /// images, 500 without. userIds is sent only when it has at least one element.
+        /// images, 500 without. userIds is sent, joined with commas, only when it has at least one
+        /// element.
         /// </summary>
         public RestRequest GenerateGetUsersRequest(int offset, bool includeImages = false, List<long> userIds = null)
         {
@@ -118,7 +119,7 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (userIds != null && userIds.Count > 0)
             {
-                request.AddParameter("userIds", userIds);
+                request.AddParameter("userIds", string.Join(",", userIds));
             }
             request.AddParameter("offset", offset);
 
@@ -192,14 +193,14 @@ namespace Melravia.PureAccess.ADPod.Data
         }
 
         /// <summary>
-        /// Cached per page under "/users/{offset}". The key holds only the offset, so every call
-        /// for the same offset shares one cached page.
+        /// Cached per page under "/users/{offset}", which the cached user list is read from. A page
+        /// for given ids is cached apart, under "/usersByIds/{offset}/{ids}".
         /// </summary>
         public IRestResponse GetUsers(int offset, List<long> userIds, bool invalidateCache = false)
         {
-            var request = GenerateGetUsersRequest(offset, false, null);
+            var request = GenerateGetUsersRequest(offset, false, userIds);
 
-            var cacheKey = "/users/" + offset;
+            var cacheKey = userIds != null && userIds.Count > 0 ? "/usersByIds/" + offset + "/" + string.Join(",", userIds) : "/users/" + offset;
             if (invalidateCache)
             {
                 _httpCacheService.RemoveCacheEntry(cacheKey);
@@ -228,7 +229,7 @@ namespace Melravia.PureAccess.ADPod.Data
         /// </summary>
         public IRestResponse GetUsersAndImages(int offset, List<long> userIds, bool invalidateCache = false)
         {
-            var request = GenerateGetUsersRequest(offset, true, null);
+            var request = GenerateGetUsersRequest(offset, true, userIds);
 
             var cacheKey = "/usersAndImages/" + offset;
             if (invalidateCache)
@@ -478,10 +479,11 @@ namespace Melravia.PureAccess.ADPod.Data
             // this client.
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
 
+            // As at sign-in, the credentials go only to an https URL.
             return new RestClient
             {
                 BaseUrl = new Uri(_localConfigDao.LocalConfig.PaUrl),
-                Authenticator = new HttpBasicAuthenticator(_localConfigDao.LocalConfig.PaUsername,_localConfigDao.LocalConfig.PaPassword)
+                Authenticator = _localConfigDao.LocalConfig.PaUrl.StartsWith("https") ? new HttpBasicAuthenticator(_localConfigDao.LocalConfig.PaUsername,_localConfigDao.LocalConfig.PaPassword) : null
             };
         }
 

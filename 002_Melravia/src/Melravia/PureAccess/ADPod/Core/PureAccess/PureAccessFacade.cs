@@ -29,8 +29,9 @@ namespace Melravia.PureAccess.ADPod.Core.PureAccess
             {
                 _pureAccessService = pureAccessService;
                 _localConfigDao = localConfigDao;
-                // Subscribes on every construction and never unsubscribes, so each instance adds
-                // one more handler to the static event.
+                // The handler is static and is removed before it is added, so the static event
+                // holds it once however many instances are built.
+                LogUtil.AppExceptionThrown -= AppExceptionThrown;
                 LogUtil.AppExceptionThrown += AppExceptionThrown;
 
                 InitializeFacade();
@@ -166,7 +167,7 @@ namespace Melravia.PureAccess.ADPod.Core.PureAccess
         }
 
         /// <summary>
-        /// Resets the cursor to null here, while GetUsers restores Cursors.Default.
+        /// Restores Cursors.Default, as GetUsers does.
         /// </summary>
         public List<AccessPoint> GetAccessPoints(bool invalidateCache = false)
         {
@@ -185,7 +186,7 @@ namespace Melravia.PureAccess.ADPod.Core.PureAccess
             }
             finally
             {
-                Cursor.Current = null;
+                Cursor.Current = Cursors.Default;
             }
         }
 
@@ -212,7 +213,7 @@ namespace Melravia.PureAccess.ADPod.Core.PureAccess
             return _pureAccessService.SetNormal(doorId);
         }
 
-        public void AppExceptionThrown(object sender, EventArgs e)
+        public static void AppExceptionThrown(object sender, EventArgs e)
         {
             LogUtil.Error($"LogUtil encountered an error");
         }

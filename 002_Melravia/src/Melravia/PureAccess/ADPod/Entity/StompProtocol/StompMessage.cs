@@ -19,9 +19,8 @@ namespace Melravia.PureAccess.ADPod.Entity.StompProtocol
             Body = body;
             _headers = headers;
             // Overwrites any content-length already present in the supplied headers. The value is
-            // the character count, not the byte count, so it differs from the wire size for
-            // non-ASCII bodies.
-            this["content-length"] = body.Length.ToString();
+            // the body's UTF-8 byte count, its size on the wire.
+            this["content-length"] = System.Text.Encoding.UTF8.GetByteCount(body).ToString();
         }
 
         private readonly Dictionary<string, string> _headers = new Dictionary<string, string>();

@@ -42,9 +42,8 @@ namespace Melravia.PureAccess.ADPod.Entity.StompProtocol
             var headerLine = reader.ReadLine();
             while (!string.IsNullOrEmpty(headerLine))
             {
-                // Lines containing more than one colon, such as values with URLs or times, are
-                // dropped rather than split at the first colon.
-                var parts = headerLine.Split(':');
+                // Split at the first colon only, so values with URLs or times keep theirs.
+                var parts = headerLine.Split(new[] { ':' }, 2);
                 if (parts.Length == 2)
                     headers[parts[0].Trim()] = parts[1].Trim();
 

@@ -66,7 +66,7 @@ namespace Melravia.PureAccess.ADPod.Service.PureAccess
         /// <summary>
         /// Fetches pages until one comes back shorter than maxItemsPerPage, so an exact multiple
         /// costs one extra request that returns an empty page. When ids are given, each page sends
-        /// only its own slice of them.
+        /// only its own slice of them, and every slice is requested.
         /// </summary>
         private List<T> GetPagedItems<T>(int maxItemsPerPage, List<long> ids, bool invalidateCache, Func<int, List<long>, bool, IRestResponse> request)
         {
@@ -90,7 +90,7 @@ namespace Melravia.PureAccess.ADPod.Service.PureAccess
                 // N seconds.
                 Thread.Sleep(1000);  // amount in milliseconds which is 1 second
                 // A null deserialization result would throw here, which ends the whole fetch.
-                shouldRequestNextPageBasedOnCount = entities.Count == maxItemsPerPage;
+                shouldRequestNextPageBasedOnCount = ids != null && ids.Count > 0 ? skip + maxItemsPerPage < ids.Count : entities.Count == maxItemsPerPage;
                 items.AddRange(entities);
                 range++;
             } while (shouldRequestNextPageBasedOnCount);
