@@ -67,10 +67,11 @@ app.MapGet("/api/v0/activedirectory/getTenantForActiveDirectoryByUser", () => da
 
 // Given userIds (comma-separated), the page is those users; the caller sends one slice of ids per page.
 app.MapGet("/api/v2/users", (int? limit, int? offset, bool? includeImages, string? userIds) =>
-    (string.IsNullOrEmpty(userIds)
-        ? data.Users.Skip(offset ?? 0)
-        : data.Users.Where(user => userIds.Split(',').Select(long.Parse).Contains(user.Id)))
-    .Take(limit ?? 500).Select(user => UserJson(user, includeImages == true)));
+{
+    var ids = (userIds ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).ToHashSet();
+    return (ids.Count == 0 ? data.Users.Skip(offset ?? 0) : data.Users.Where(user => ids.Contains(user.Id)))
+        .Take(limit ?? 500).Select(user => UserJson(user, includeImages == true));
+});
 app.MapGet("/api/v2/users/{id:long}", (long id, bool? includeImages) =>
     data.Users.FirstOrDefault(user => user.Id == id) is { } user ? Results.Json(UserJson(user, includeImages == true), json) : Results.NotFound());
 
