@@ -194,10 +194,10 @@ namespace MXPBridge
                 var rc = msgBoxCp.ShowDialog(PANRServ.FrmMain.PanrServForm);
 
                 // The text is read before Dispose releases the controls.
-                string retst = rc == DialogResult.OK ? msgBoxCp.textBoxMain.Text : null;
+                string editedText = rc == DialogResult.OK ? msgBoxCp.textBoxMain.Text : null;
 
                 msgBoxCp.Dispose();
-                return retst;
+                return editedText;
             }
             PANRServ.FrmMain.PanrServForm.Invoke(PANRServ.FrmMain.PanrServForm.UpdateStatusLine, new object[] { 1, "[" + caption + "]: " + text });
             return "MsgBoxCP_Edit_DISABLED";

@@ -88,19 +88,19 @@ namespace MXPBridgeSrvc
                                 // contains AppendTextok.
                                 if (!string.IsNullOrEmpty(errorMsg))
                                 {
-                                    DateTime li = DateTime.Now;
+                                    DateTime now = DateTime.Now;
                                     if (!errorMsg.Contains(AppendTextok))
                                     {
                                         string srcName = "PANRS:LogError";
                                         string eventMsg = "openStreamWriterForLog " + errorMsg;
                                         EventLog.WriteEntry(srcName, eventMsg, EventLogEntryType.Warning);
                                     }
-                                    outFile.Write(li.ToShortDateString() + ":" + li.ToLongTimeString() + ":  " + errorMsg);
+                                    outFile.Write(now.ToShortDateString() + ":" + now.ToLongTimeString() + ":  " + errorMsg);
                                 }
                                 else if (logfilesDeleted > 0)
                                 {
-                                    DateTime li = DateTime.Now;
-                                    outFile.Write(string.Format("{0}:{1}:  logfilesDeleted={2}", li.ToShortDateString(), li.ToLongTimeString(), logfilesDeleted));
+                                    DateTime now = DateTime.Now;
+                                    outFile.Write(string.Format("{0}:{1}:  logfilesDeleted={2}", now.ToShortDateString(), now.ToLongTimeString(), logfilesDeleted));
                                 }
                             }
                         }
@@ -122,9 +122,9 @@ namespace MXPBridgeSrvc
                         string srcNameMsg = src + (message ?? "(null)");
                         if (addTimeStamp)
                         {
-                            DateTime li = DateTime.Now;
+                            DateTime now = DateTime.Now;
                             // Write adds no line break, so callers must end their own messages.
-                            outFile.Write(li.ToShortDateString() + ":" + li.ToLongTimeString() + ":  " + srcNameMsg);
+                            outFile.Write(now.ToShortDateString() + ":" + now.ToLongTimeString() + ":  " + srcNameMsg);
                         }
                         else 
                         {
@@ -138,9 +138,9 @@ namespace MXPBridgeSrvc
                 }
                 return false;
             }
-            catch (Exception exc3)
+            catch (Exception exc)
             {
-                LogUtil.Error(exc3.Message, exc3);
+                LogUtil.Error(exc.Message, exc);
                 // Records in the event log whether a writer was open when the failure happened,
                 // then closes it.
                 string nullStr = outFile == null ? "==" : "!=";
@@ -149,7 +149,7 @@ namespace MXPBridgeSrvc
                 {
                     outFile.Close();
                 }
-                EventLog.WriteEntry("PANRS:LogError", "[" + exc3.Message + "]:" + src + "" +
+                EventLog.WriteEntry("PANRS:LogError", "[" + exc.Message + "]:" + src + "" +
                                       message, EventLogEntryType.Error);
                 return false;
             }
@@ -335,12 +335,12 @@ namespace MXPBridgeSrvc
             string fileExtenstion = "";
             ParseFileNameAndExtension(logFileNameOnly, ref fileName, ref fileExtenstion);
 
-            var lt = DateTime.Now;
+            var now = DateTime.Now;
             // Adding 10000 or 100 and dropping the first digit zero-pads the value. For example,
             // month 5 becomes 105 and then "05", and year 2015 becomes 12015 and then "2015".
-            string year = (10000 + lt.Year).ToString().Substring(1, 4);
-            string month = (100 + lt.Month).ToString().Substring(1, 2);
-            string day = (100 + lt.Day).ToString().Substring(1, 2);
+            string year = (10000 + now.Year).ToString().Substring(1, 4);
+            string month = (100 + now.Month).ToString().Substring(1, 2);
+            string day = (100 + now.Day).ToString().Substring(1, 2);
             // Produces the base-yyyy-MM-dd plus extension pattern that RemoveLogFilesHelper looks
             // for.
             return fileName + @"-" + year + @"-" + month + @"-" + day + fileExtenstion;

@@ -208,12 +208,12 @@ namespace PANRServ
         {
             try
             {
-                var num = int.Parse(textBoxLockXSecondsAfterAdmit.Text);
-                if (num < 0) TbLockXSecondsAfterAdmit = 0;
-                else if (num < 1) TbLockXSecondsAfterAdmit = num; // will be neither useful nor harmfull
-                else if (num < 2) TbLockXSecondsAfterAdmit = 2;  // set to minimum of 2
-                else if (num > 120) TbLockXSecondsAfterAdmit = 120; // set to maximum of 120
-                else TbLockXSecondsAfterAdmit = num;
+                var seconds = int.Parse(textBoxLockXSecondsAfterAdmit.Text);
+                if (seconds < 0) TbLockXSecondsAfterAdmit = 0;
+                else if (seconds < 1) TbLockXSecondsAfterAdmit = seconds; // will be neither useful nor harmfull
+                else if (seconds < 2) TbLockXSecondsAfterAdmit = 2;  // set to minimum of 2
+                else if (seconds > 120) TbLockXSecondsAfterAdmit = 120; // set to maximum of 120
+                else TbLockXSecondsAfterAdmit = seconds;
 
                 textBoxLockXSecondsAfterAdmit.Text = TbLockXSecondsAfterAdmit.ToString();
             }
@@ -408,16 +408,16 @@ namespace PANRServ
         private void buttonSendLockDn_Click(object sender, EventArgs e)
         {
             var userId = HttpCacheService.Instance.GetUserIdFromCache();
-            string stuff = comboBoxTestAlarmsDoors.Text.Trim();
+            string doorName = comboBoxTestAlarmsDoors.Text.Trim();
             // Falls back to a fixed door name so the message always has a door field.
-            if (stuff.Length < 1) stuff = "DOOR ONE";
+            if (doorName.Length < 1) doorName = "DOOR ONE";
             PaSrvrConn.TcpClientThreadClass.MessageForOutputPort =
                 string.Format("{0}{1}{2}{3}{4}{5}{6}{7}|",
                 TcpClientThreadClass.DateAndTime(DateTime.Now),
                 "<",
                 "LOCKDOWN".ToUpper(),
                 "><",
-                stuff,
+                doorName,
                 "><",
                 userId,
                 ">");
@@ -467,19 +467,19 @@ namespace PANRServ
                     }
                 }
 
-                string tzElTablesPath = Program.ThisBaseDir;
+                string filePath = Program.ThisBaseDir;
                 //to be safe, must append end backslash at end of directory
-                if (!tzElTablesPath.EndsWith("\\"))
+                if (!filePath.EndsWith("\\"))
                 {
-                    tzElTablesPath += "\\";
+                    filePath += "\\";
                 }
                 //now the Json directory path is sorted out, concatenate Json name name
-                tzElTablesPath += timezoneJsonFilename.Trim();
+                filePath += timezoneJsonFilename.Trim();
 
                 string json;
-                if (File.Exists(tzElTablesPath))
+                if (File.Exists(filePath))
                 {
-                    json = File.ReadAllText(tzElTablesPath);
+                    json = File.ReadAllText(filePath);
                 }
                 else
                 {
@@ -509,8 +509,8 @@ namespace PANRServ
                         string greenwichHourDiff = tzLine.greenwichHourDiff ?? "";
                         // Columns are id, label, three empty fields, hour offset, then a fixed
                         // "48". Rows are matched to columns by position.
-                        object[] oa = new object[] { id, label, "", "", "", greenwichHourDiff, "48" };
-                        dataGridViewTimezoneMap.Rows.Add(oa);
+                        object[] row = new object[] { id, label, "", "", "", greenwichHourDiff, "48" };
+                        dataGridViewTimezoneMap.Rows.Add(row);
                     }
                     string statusLbStr = isConfigDefault ? (timezoneJsonFilename + @"(Not Found), Defaults used instead.") : (timezoneJsonFilename);
                     labelTZGrid_status.Text = statusLbStr + @" config load: SUCCESSFUL";

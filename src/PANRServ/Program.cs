@@ -44,16 +44,16 @@ namespace PANRServ {
                             filename = filename.Substring(i + 1);
                         } //END if backslash found before the end of the string
                     } //END if (filename == null) else
-                    string str1 = $"Exception({filename}[line#{linenum}]): {e1.Message}{e1.StackTrace}";
-                    MessageBox.Show(str1, "Program.Main()");
+                    string exceptionText = $"Exception({filename}[line#{linenum}]): {e1.Message}{e1.StackTrace}";
+                    MessageBox.Show(exceptionText, "Program.Main()");
                     try {
                         // Message file goes beside the working directory so it can be opened
                         // straight away in Notepad.
-                        string str3 = ThisBaseDir;
-                        if (!str3.EndsWith("\\")) str3 += "\\";
-                        str3 += "PANRServMessage.txt";
-                        System.IO.File.WriteAllText(str3, str1);
-                        SharedFiles.Tools.Notepad(str3);
+                        string messageFile = ThisBaseDir;
+                        if (!messageFile.EndsWith("\\")) messageFile += "\\";
+                        messageFile += "PANRServMessage.txt";
+                        System.IO.File.WriteAllText(messageFile, exceptionText);
+                        SharedFiles.Tools.Notepad(messageFile);
                     }
                     catch (Exception e2) {
                         LogUtil.Error(e2.Message, e2);

@@ -256,14 +256,14 @@ namespace PANRServ.PaBasic
                 int readCount = 0;
                 string[] serverMessageAy = TcpClientThreadClass.serverMessage_Split(receivedCommand, ref readCount);
 
-                var rtrn = (
+                var isValid = (
                     (serverMessageAy[0].Contains("LOGON"))
                     && (string.Equals(serverMessageAy[1].Trim(), InputUser.Trim(), StringComparison.OrdinalIgnoreCase))
                     && (string.Equals(serverMessageAy[2].Trim(), InputPass.Trim(), StringComparison.Ordinal))
                     );
 
                 // always show Panrserv password blurred up. but if not valid show the whole thing.
-                if ( rtrn )
+                if ( isValid )
                 {
                     rCmdWithPassBlurredIfValid = receivedCommand.Replace(InputPass.Trim(), "***");
                 }
@@ -272,7 +272,7 @@ namespace PANRServ.PaBasic
                     rCmdWithPassBlurredIfValid = receivedCommand;
                 }
 
-                return rtrn;
+                return isValid;
             }
             catch (Exception exception)
             {
@@ -292,9 +292,9 @@ namespace PANRServ.PaBasic
 
                 String resultMessage = "";
                 const int retryMax = 15;
-                for (var IntLoop = 0; IntLoop <= retryMax; IntLoop++)
+                for (var retry = 0; retry <= retryMax; retry++)
                 {
-                    if (IntLoop == retryMax)
+                    if (retry == retryMax)
                     {
                         resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.GetAllDoors);
                         break;
@@ -302,10 +302,10 @@ namespace PANRServ.PaBasic
 
                     try
                     {
-                        if (IntLoop > 0)
+                        if (retry > 0)
                         {
                             FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
-                                string.Format("Retry({0}/{1}) Get 'ALL DOORS'", IntLoop, retryMax));
+                                string.Format("Retry({0}/{1}) Get 'ALL DOORS'", retry, retryMax));
                         }
 
                         resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.GetAllDoors);

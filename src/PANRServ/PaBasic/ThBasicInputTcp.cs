@@ -63,7 +63,7 @@ namespace PANRServ.PaBasic
             _form1 = form1;
             // The listener runs on its own thread so the constructor returns at once; the endpoint
             // is always IPv4 because IsListenerIPv6 is set false here.
-            IPv6MainThread = new Thread(Pv6Main);
+            IPv6MainThread = new Thread(IPv6Main);
             var thBasicInputTcpParameters= new ThBasicInputTcpParametersStruct { ListenerPort = port, IsListenerIPv6 = false };
             IPv6MainThread.Start(thBasicInputTcpParameters);
         }
@@ -87,7 +87,7 @@ namespace PANRServ.PaBasic
             _listener?.Stop();
         }
 
-        public void Pv6Main(object thBasicInputTcpParameters)
+        public void IPv6Main(object thBasicInputTcpParameters)
         {
             try
             {
@@ -141,13 +141,13 @@ namespace PANRServ.PaBasic
                     return;
                 }
 
-                var aggg = 0;
+                var passCount = 0;
                 while (ServerIsLive())
                 {
                     // Pending is checked only on some passes: pass 1, passes 5, 10, 15 and 20,
                     // then every 50th. With the 80 ms sleep that is roughly every 4 seconds after
                     // the first 20 passes.
-                    if (++aggg % 50 == 0 || aggg == 1 || (aggg < 21 && aggg % 5 == 0))
+                    if (++passCount % 50 == 0 || passCount == 1 || (passCount < 21 && passCount % 5 == 0))
                     {
                         // AcceptSocket is only called after Pending reports a waiting client, so
                         // the loop does not block here.
@@ -224,8 +224,8 @@ namespace PANRServ.PaBasic
 
         private void thBInput_ThreadFunc(object thBasicInputParameters)
         {
-            var z = new ThBasicInput();
-            z.ThreadRun(thBasicInputParameters);
+            var basicInput = new ThBasicInput();
+            basicInput.ThreadRun(thBasicInputParameters);
             // The guard keeps the displayed count from going below zero.
             if (FrmMain.ToolStripStatusLabelReqThCount > 0)
                 Interlocked.Decrement(ref FrmMain.ToolStripStatusLabelReqThCount);

@@ -72,10 +72,10 @@ public class TcpClientThreadClass
             {
                 if (tzLine.label.Trim().ToUpper().Equals(timezoneStrData))
                 {
-                    double ans = defaultHours;
-                    if (double.TryParse(tzLine.greenwichHourDiff, out ans))
+                    double hours = defaultHours;
+                    if (double.TryParse(tzLine.greenwichHourDiff, out hours))
                     {
-                        return ans;
+                        return hours;
                     }
                     else
                     {
@@ -767,30 +767,30 @@ public class TcpClientThreadClass
                     if (ap == null) ap = "null";
                     else if (ap.Trim().Length == 0) ap = "empty";
 
-                    var eventType1 = eventMessage.EventType;
-                    switch (eventType1)
+                    var eventType = eventMessage.EventType;
+                    switch (eventType)
                     {
                         case null:
-                            eventType1 = "null";
+                            eventType = "null";
                             break;
-                        case {} u when u.Trim().Length == 0:
-                            eventType1 = "empty";
+                        case {} blank when blank.Trim().Length == 0:
+                            eventType = "empty";
                             break;
-                        case {} eventType1Upper when eventType1Upper.ToUpper().Equals("LOCKDOWN"):
-                            eventType1 = "LOCKDOWN";
+                        case {} type when type.ToUpper().Equals("LOCKDOWN"):
+                            eventType = "LOCKDOWN";
                             break;
                         // The cases are checked in order, so "DECLINELOCKDOWN" is not caught by
                         // the LOCKDOWN case, which needs an exact match. Any type containing
                         // "NORMAL", "UNLOCK", "ADMIT" or "APPROVE" is taken by those cases before
                         // the DECLINE checks.
-                        case {} eventType1Upper when eventType1Upper.ToUpper().Contains("NORMAL"): // "NORMAL RESET" contains "NORMAL"
-                            eventType1 = "NORMAL RESET";
+                        case {} type when type.ToUpper().Contains("NORMAL"): // "NORMAL RESET" contains "NORMAL"
+                            eventType = "NORMAL RESET";
                             break;
-                        case {} eventType1Upper when eventType1Upper.ToUpper().Contains("UNLOCK"): // unlock door
-                            eventType1 = "UNLOCKED";
+                        case {} type when type.ToUpper().Contains("UNLOCK"): // unlock door
+                            eventType = "UNLOCKED";
                             break;
-                        case {} eventType1Upper when eventType1Upper.ToUpper().Contains("ADMIT") || eventType1Upper.ToUpper().Contains("APPROVE"):
-                            eventType1 = "ADMIT";
+                        case {} type when type.ToUpper().Contains("ADMIT") || type.ToUpper().Contains("APPROVE"):
+                            eventType = "ADMIT";
                             if (FrmMain.TbLockXSecondsAfterAdmit > 0) // Lock the door after configurable-seconds-after-"admit" / passthrough
                             {
                                 var sendAt = DateTime.Now.AddSeconds(FrmMain.TbLockXSecondsAfterAdmit);
@@ -802,18 +802,18 @@ public class TcpClientThreadClass
                             }
                             break;
                         // reject
-                        case {} eventType1Upper when eventType1Upper.ToUpper().Contains("DECLINENOBADGE"):
-                            eventType1 = "REJECT";
+                        case {} type when type.ToUpper().Contains("DECLINENOBADGE"):
+                            eventType = "REJECT";
                             break;
-                        case {} eventType1Upper when eventType1Upper.ToUpper().Contains("DECLINENOTIMEZONE"):
-                            eventType1 = "REJECT";
+                        case {} type when type.ToUpper().Contains("DECLINENOTIMEZONE"):
+                            eventType = "REJECT";
                             break;
-                        case {} eventType1Upper when eventType1Upper.ToUpper().Contains("DECLINELOCKDOWN"):
-                            eventType1 = "REJECT";
+                        case {} type when type.ToUpper().Contains("DECLINELOCKDOWN"):
+                            eventType = "REJECT";
                             break;
                         // An unknown type is sent through unchanged, shown in upper case.
                         default:
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"Processing UNKNOWN Event Output: " + eventType1);
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"Processing UNKNOWN Event Output: " + eventType);
                             break;
                     }
 
@@ -848,10 +848,10 @@ public class TcpClientThreadClass
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, _dbugTz3, "utcNow__: " + utcNow.ToShortDateString() + " " + utcNow.ToLongTimeString());
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, _dbugTz3, "-----MELRAVIA sends in a 'time' and a 'timezone' ... (that is, 'HourDifference to greenwich')");
 
-                        DateTime tmpDatTmNow = DateTime.Now;
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, _dbugTz2, "DatTmNow: " + tmpDatTmNow.ToShortDateString() + " " + tmpDatTmNow.ToLongTimeString());
-                        var timeSpan2 = TimeZoneInfo.Local.GetUtcOffset(tmpDatTmNow);
-                        double hourDiffGreenwich_FromHere = timeSpan2.TotalHours;
+                        DateTime now = DateTime.Now;
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, _dbugTz2, "DatTmNow: " + now.ToShortDateString() + " " + now.ToLongTimeString());
+                        var localOffset = TimeZoneInfo.Local.GetUtcOffset(now);
+                        double hourDiffGreenwich_FromHere = localOffset.TotalHours;
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, _dbugTz3, string.Format("hourDiffFrom_Data = {0:F4}", hourDiffGreenwich_FromData ));
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, _dbugTz3, string.Format("hourDiffFrom_Here = {0:F4}", hourDiffGreenwich_FromHere));
                         double hourDiffGreenwich_FromDataToHere = hourDiffGreenwich_FromData - hourDiffGreenwich_FromHere;
@@ -862,14 +862,14 @@ public class TcpClientThreadClass
                         // status lines.
                         eventTime = eventTime.AddHours(hourDiffGreenwich_FromData);
 
-                        var tmpIdx = -1;
+                        var systemTimeZoneIdx = -1;
                         // Reuses the system zone index found last time when the id is unchanged.
                         // The bounds check guards against a change in the length of the system
                         // zone list.
                         if (_systemTimeZoneWithIndex.TimezoneStrData == timezoneId && _systemTimeZoneWithIndex.SystemTimeZoneIdx >= 0 &&
                             _systemTimeZoneWithIndex.SystemTimeZoneIdx < TimeZoneInfo.GetSystemTimeZones().Count)
                         {
-                            tmpIdx = _systemTimeZoneWithIndex.SystemTimeZoneIdx;
+                            systemTimeZoneIdx = _systemTimeZoneWithIndex.SystemTimeZoneIdx;
                         }
                         else
                         {
@@ -887,10 +887,10 @@ public class TcpClientThreadClass
                                     // the same zone.
                                     if (timezoneId_split_SplitAtSpace[0] == standardName_split_SplitAtSpace[0].ToLower())
                                     {
-                                        tmpIdx = i;
+                                        systemTimeZoneIdx = i;
 
                                         _systemTimeZoneWithIndex.TimezoneStrData = timezoneId;
-                                        _systemTimeZoneWithIndex.SystemTimeZoneIdx = tmpIdx;
+                                        _systemTimeZoneWithIndex.SystemTimeZoneIdx = systemTimeZoneIdx;
                                         break;
                                     }
                                 }
@@ -900,7 +900,7 @@ public class TcpClientThreadClass
                         // When no system zone matched, DST is taken from the local zone at the
                         // current time rather than at the event time. DaylightSavings is static
                         // and is overwritten by every activity event.
-                        FrmMain.DaylightSavings = tmpIdx >= 0 ? TimeZoneInfo.GetSystemTimeZones()[tmpIdx].IsDaylightSavingTime(eventTime) : TimeZoneInfo.Local.IsDaylightSavingTime(DateTime.Now);
+                        FrmMain.DaylightSavings = systemTimeZoneIdx >= 0 ? TimeZoneInfo.GetSystemTimeZones()[systemTimeZoneIdx].IsDaylightSavingTime(eventTime) : TimeZoneInfo.Local.IsDaylightSavingTime(DateTime.Now);
                         FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.SetCheckBoxTzGridDaylightSavingsDeletegate, FrmMain.DaylightSavings);
                         
                         if (FrmMain.DaylightSavings)
@@ -916,17 +916,17 @@ public class TcpClientThreadClass
                         eventTime = DateTime.Now;
                     }
 
-                    if (eventType1.ToUpper() == "ADMIT")
+                    if (eventType.ToUpper() == "ADMIT")
                     {
                         failureContext = "failed to build \"ADMIT\" message";
                         // An admit line adds the credential, display name, user id and
                         // "<userId>.jpg". Other events carry only the user id.
-                        messageOutServerConnection = DateAndTime(eventTime) + "<" + eventType1.ToUpper() + "><" + ap + "><" + credentialValue + "><" + displayname + "><" + userId + "><" + userId + ".jpg>|";
+                        messageOutServerConnection = DateAndTime(eventTime) + "<" + eventType.ToUpper() + "><" + ap + "><" + credentialValue + "><" + displayname + "><" + userId + "><" + userId + ".jpg>|";
                     }
                     else
                     {
                         failureContext = "failed to build \"messageOut\"";
-                        messageOutServerConnection = DateAndTime(eventTime) + "<" + eventType1.ToUpper() + "><" + ap + "><" + userId + ">|";
+                        messageOutServerConnection = DateAndTime(eventTime) + "<" + eventType.ToUpper() + "><" + ap + "><" + userId + ">|";
                     }
                 }
                 failureContext = "failed to send to integrated system: \"messageOut\" of " + (messageOutServerConnection ?? "null");

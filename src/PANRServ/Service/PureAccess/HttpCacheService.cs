@@ -78,7 +78,7 @@ namespace PANRServ.Service.PureAccess
 
         public Tenant GetTenantFromCache()
         {
-            return _cache.TryGetValue(Constants.CacheKeys.GET_TENANT_CACHE_KEY_PREXFIX, out IRestResponse response)
+            return _cache.TryGetValue(Constants.CacheKeys.GET_TENANT_CACHE_KEY_PREFIX, out IRestResponse response)
                 ? JsonConvert.DeserializeObject<Tenant>(response.Content)
                 : null;
         }

@@ -17,10 +17,7 @@ namespace Melravia.PureAccess.ADPod.Common
         public static class CacheKeys
         {
             public const string PING_PURE_ACCESS_CACHE_KEY_PREFIX = "PingPureAccess";
-            /// <summary>
-            /// The name spells PREXFIX; references use it as spelled.
-            /// </summary>
-            public const string GET_TENANT_CACHE_KEY_PREXFIX = "GetTenant";
+            public const string GET_TENANT_CACHE_KEY_PREFIX = "GetTenant";
             public const string GET_USER_CACHE_KEY_PREFIX = "/user/";
             public const string GET_USERS_CACHE_KEY_PREFIX = "/users/";
             public const string GET_USER_AND_IMAGE_CACHE_KEY_PREFIX = "/userAndImage/";

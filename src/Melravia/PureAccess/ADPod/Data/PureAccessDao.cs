@@ -725,14 +725,14 @@ namespace Melravia.PureAccess.ADPod.Data
             string strParam = "";
             for (var i = 0; i < request.Parameters.Count; i++)
             {
-                var rp = request.Parameters[i];
+                var parameter = request.Parameters[i];
                 if (i == 0)
                 {
-                    strParam += rp.Value.ToString();
+                    strParam += parameter.Value.ToString();
                 }
                 else
                 {
-                    strParam += (outputBetweenParameters + rp.Value);
+                    strParam += (outputBetweenParameters + parameter.Value);
                 }
             }
 
