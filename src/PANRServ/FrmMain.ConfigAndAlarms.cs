@@ -73,7 +73,7 @@ namespace PANRServ
             var lockPurgeLog = new object();
             lock (lockPurgeLog)
             {
-                var p = ((float)trackBarPurgeLog.Value / (float)trackBarPurgeLog.Maximum);
+                var p = ((float)trackBarPurgeLog.Value / trackBarPurgeLog.Maximum);
                 var idx = (int)Math.Round((TextBoxLogText.Length * p), 0);
                 TextBoxLogText = TextBoxLogText.Substring(idx);
             }
@@ -254,7 +254,7 @@ namespace PANRServ
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                UpdateStatLine(2, "fillTestAlarmsAccess points() failed - " + e.Message);
+                UpdateStatLine(LogType.Info, "fillTestAlarmsAccess points() failed - " + e.Message);
             }
         }
 
@@ -491,7 +491,7 @@ namespace PANRServ
                     else
                     {
                         labelTZGrid_status.Text = timezoneJsonFilename + @" does not exist: Default timezone config will be used.";
-                        UpdateStatLine(2, timezoneJsonFilename + @" does not exist: Default timezone config will be used.");
+                        UpdateStatLine(LogType.Info, timezoneJsonFilename + @" does not exist: Default timezone config will be used.");
                         return;
                     }
                 }
@@ -514,14 +514,14 @@ namespace PANRServ
                     }
                     string statusLbStr = isConfigDefault ? (timezoneJsonFilename + @"(Not Found), Defaults used instead.") : (timezoneJsonFilename);
                     labelTZGrid_status.Text = statusLbStr + @" config load: SUCCESSFUL";
-                    UpdateStatLine(2, statusLbStr + @" config load: SUCCESSFUL");
+                    UpdateStatLine(LogType.Info, statusLbStr + @" config load: SUCCESSFUL");
                 }
             }
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
                 labelTZGrid_status.Text = @"Read " + timezoneJsonFilename + " Exception: " + e.Message;
-                UpdateStatLine(2, @"Read " + timezoneJsonFilename + " Exception: " + e.Message);
+                UpdateStatLine(LogType.Info, @"Read " + timezoneJsonFilename + " Exception: " + e.Message);
             }
         }
 

@@ -48,10 +48,10 @@ namespace PANRServ {
         /// <summary>
         /// Byte limit used for the log text box contents, 15000 by default.
         /// </summary>
-        public static int ComboBoxLogMaxBytesInt = 15000;
+        public static int ComboBoxLogMaxBytesInt = LogMaxBytesDefaultValue;
 
         public static string StringPromptedFor = "";
-        public static int CbDisregardMsgSelectedIdx = 3;
+        public static int CbDisregardMsgSelectedIdx = CbDisregardMsg3Both;
         // These prevent the spamming of NR notifications
         public static int TbLockXSecondsAfterAdmit = 3; // How long do we ignore NR messages after an admit?
         /// <summary>

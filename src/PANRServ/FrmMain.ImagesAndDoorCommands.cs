@@ -56,7 +56,7 @@ namespace PANRServ
                     // gets no protocol reply at all for this case.
                     if (!Directory.Exists(ThBasicInput.InputImgPath))
                     {
-                        UpdateStatLine(3, "IMAGE PATH DOES NOT EXIST: " + ThBasicInput.InputImgPath + ".  doGetUserImages() FAILED.");
+                        UpdateStatLine(LogType.Pending, "IMAGE PATH DOES NOT EXIST: " + ThBasicInput.InputImgPath + ".  doGetUserImages() FAILED.");
                         return "";
                     }
 
@@ -130,7 +130,7 @@ namespace PANRServ
 
                 if (!Directory.Exists(ThBasicInput.InputImgPath))
                 {
-                    UpdateStatLine(3, "IMAGE PATH DOES NOT EXIST: " + ThBasicInput.InputImgPath + ".  getUserImage() FAILED.");
+                    UpdateStatLine(LogType.Pending, "IMAGE PATH DOES NOT EXIST: " + ThBasicInput.InputImgPath + ".  getUserImage() FAILED.");
                     return "";
                 }
                 try
@@ -321,7 +321,7 @@ namespace PANRServ
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                UpdateStatLine(2, "Get Tenant failed - " + e.Message);
+                UpdateStatLine(LogType.Info, "Get Tenant failed - " + e.Message);
             }
             return tenantId.ToString();
         }

@@ -386,7 +386,7 @@ namespace PANRServ
                 catch (Exception ex)
                 {
                     LogUtil.Error(ex.Message, ex);
-                    UpdateStatLine(2, "Get Access points failed - " + ex.Message);
+                    UpdateStatLine(LogType.Info, "Get Access points failed - " + ex.Message);
                     // Errors are logged and shown on status line 2, then rethrown. Callers must
                     // handle them, unlike the string builders below, which return "<?>|".
                     throw;
@@ -514,7 +514,7 @@ namespace PANRServ
             // the combo box says. The marker is stripped before the message is logged.
             if(message.Length > 0 && message.Substring(0,1) == ForAcm.TildeStr)
             {
-                timeStampOption = 0; //DoNot
+                timeStampOption = ForAcm.ForMxlib.LogtsNoStamp;
                 message = message.Substring(1);
             }
 
@@ -522,13 +522,13 @@ namespace PANRServ
             // index, including 2 or -1 for no selection, falls back to time only.
             switch (timeStampOption)
             {
-                case 1:
+                case ForAcm.ForMxlib.LogtsDateTime:
                     timeStamp = string.Format("{0:MM/dd/yy} {1:HH:mm:ss}: ", dateTime, dateTime);
                     break;
-                case 0:
+                case ForAcm.ForMxlib.LogtsNoStamp:
                     timeStamp = "";
                     break;
-                case 3:
+                case ForAcm.ForMxlib.LogtsDateOnly:
                     timeStamp = string.Format("{0:MM/dd/yy}: ", dateTime);
                     break;
                 default:
@@ -718,7 +718,7 @@ namespace PANRServ
             {
                 if (!int.TryParse(TextBoxOutputPortText, out var tcpClientPort))
                 {
-                    UpdateStatLine(2, "NOTE: Invalid OutputPort. App not started.");
+                    UpdateStatLine(LogType.Info, "NOTE: Invalid OutputPort. App not started.");
                     PanrServStarted = false;
                     return false;
                 }
@@ -794,7 +794,7 @@ namespace PANRServ
                     if (_pureAccessFacade == null)
                         _pureAccessFacade = _objectCreator.Create<IPureAccessFacade>();
 
-                    UpdateStatLine(3, $">>> STARTING.doGetUsersWithImgs(): DoQuickUsersLogin = {checkBoxQuickUsersLogin.Checked}");
+                    UpdateStatLine(LogType.Pending, $">>> STARTING.doGetUsersWithImgs(): DoQuickUsersLogin = {checkBoxQuickUsersLogin.Checked}");
                     // DoEvents keeps the form responsive during a long user download. This runs on
                     // the UI thread, which lets other UI events re-enter here.
                     Application.DoEvents();

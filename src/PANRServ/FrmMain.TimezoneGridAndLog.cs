@@ -48,7 +48,7 @@ namespace PANRServ {
       } catch ( Exception ex ) {
         LogUtil.Error( ex.Message, ex );
         labelTZGrid_status.Text = "Read timezone_json.txt Exception: " + ex.Message;
-        UpdateStatLine( (int)LogType.Error, "Read timezone_json.txt Exception: " + ex.Message );
+        UpdateStatLine( LogType.Error, "Read timezone_json.txt Exception: " + ex.Message );
         return;
       }
       // Sized to the system zone list, but entries are filled only when the checkbox is set. Every
@@ -148,7 +148,7 @@ namespace PANRServ {
         }
       } catch ( Exception ex ) {
         LogUtil.Error( ex.Message, ex );
-        UpdateStatLine( (int)LogType.Error, "Exception: " + ex.Message );
+        UpdateStatLine( LogType.Error, "Exception: " + ex.Message );
       }
       for ( int rowIdx = 0; rowIdx < dataGridViewTimezoneMap.Rows.Count; rowIdx++ ) {
         if ( !string.IsNullOrEmpty( dataGridViewTimezoneMap.Rows[rowIdx].Cells[1].Value as string ) ) {
@@ -211,7 +211,7 @@ namespace PANRServ {
                                  )
                 == DialogResult.No) {
           labelTZGrid_status.Text = "Timezone Configuration Export canceled by user.";
-          UpdateStatLine( (int)LogType.Info, "Timezone Configuration Export canceled by user." );
+          UpdateStatLine( LogType.Info, "Timezone Configuration Export canceled by user." );
           return;
         }
         Timezone timezone = new Timezone();
@@ -235,7 +235,7 @@ namespace PANRServ {
         string jsonOutput = JsonConvert.SerializeObject( timezone );
         System.IO.File.WriteAllText( filePath, jsonOutput );
         labelTZGrid_status.Text = "Exported timezone config to: " + TextBoxTzGridExportJsonFilenameText.Trim() + ".  To activate, manually rename to timezone.json";
-        UpdateStatLine( (int)LogType.Info,    "Exported timezone config to: " + TextBoxTzGridExportJsonFilenameText.Trim() 
+        UpdateStatLine( LogType.Info,    "Exported timezone config to: " + TextBoxTzGridExportJsonFilenameText.Trim() 
                                                          + ".  To activate, manually rename to timezone.json" );
       } catch ( Exception ex ) {
         LogUtil.Error(ex.Message, ex);

@@ -114,7 +114,7 @@ namespace PANRServ
             }
             catch (Exception e) {
                 LogUtil.Error(e.Message, e);
-                UpdateStatLine(2, "Get Access points failed - " + e.Message);
+                UpdateStatLine(LogType.Info, "Get Access points failed - " + e.Message);
                 // The exception is rethrown after logging, so callers of FindAccessPointByIdDlgt
                 // have to handle it.
                 throw;
@@ -138,7 +138,7 @@ namespace PANRServ
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                UpdateStatLine(2, "Error initializing dependencies: " + e.Message);
+                UpdateStatLine(LogType.Info, "Error initializing dependencies: " + e.Message);
             }
         }
 
@@ -363,14 +363,14 @@ namespace PANRServ
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                UpdtStatLineAyAdd(2, DateTime.Now, "Save Configuration Exception: " + e.Message);
+                UpdtStatLineAyAdd(LogType.Info, DateTime.Now, "Save Configuration Exception: " + e.Message);
             }
 
             try { _configManager.SaveLocalConfig(); }
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                UpdtStatLineAyAdd(2, DateTime.Now, "SaveConfig(SaveLConfig) Exception: " + e.Message);
+                UpdtStatLineAyAdd(LogType.Info, DateTime.Now, "SaveConfig(SaveLConfig) Exception: " + e.Message);
             }
 
             // This rebuilds the creator, the config DAO and the facade on every save. Any state
@@ -379,7 +379,7 @@ namespace PANRServ
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                UpdtStatLineAyAdd(2, DateTime.Now, "SaveConfig(InitDependencies) Exception: " + e.Message);
+                UpdtStatLineAyAdd(LogType.Info, DateTime.Now, "SaveConfig(InitDependencies) Exception: " + e.Message);
             }
         }// end SaveCurrentConfiguration(bool doIt)
 
@@ -412,7 +412,7 @@ namespace PANRServ
         public void FrmMain_Load(object sender, EventArgs e)
         {
             set_checkBoxTZGrid_DaylightSavings(TimeZoneInfo.Local.IsDaylightSavingTime(DateTime.Now));
-            UpdateStatLine(2, "IMPORTANT: When this application starts, Timezone configuration is Always either 'timezone.json' or the 'internal default'.");
+            UpdateStatLine(LogType.Info, "IMPORTANT: When this application starts, Timezone configuration is Always either 'timezone.json' or the 'internal default'.");
             FillGridTimezoneMapFromJsonFile(JsonTimezoneFilename, true, false);
             try
             {

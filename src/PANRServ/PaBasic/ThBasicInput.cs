@@ -9,6 +9,7 @@ using PANRServ.PaSrvrConn;
 using Melravia.PureAccess.ADPod.Common;
 using Melravia.PureAccess.ADPod.Entity.PureAccess;
 using PASHARE;
+using MXSHARE;
 
 namespace PANRServ.PaBasic
 {
@@ -25,16 +26,16 @@ namespace PANRServ.PaBasic
             Socket thTcpListenerClientSocket = thParameters.AcmParserFunctionSocket;
             int thArrayIndex = thParameters.ThreadArrayIndex;
 
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, string.Format("Thread_Count = {0}"
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, string.Format("Thread_Count = {0}"
                 , ThBasicInputTcp.ListeningThreadAvaiableAyCount));
 
             String readToEndStr = "";
             try
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, thcnt.Str() + "Server started.");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, thcnt.Str() + "Server started.");
                 try
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error,
                         string.Format("{0}ACCEPTED connection from: {1}", thcnt.Str(), thTcpListenerClientSocket.RemoteEndPoint));
                     try
                     {
@@ -46,7 +47,7 @@ namespace PANRServ.PaBasic
                             _basicStreamReader = new StreamReader(_basicNetworkStream, enc);
                             _basicStreamWriter = new StreamWriter(_basicNetworkStream, wr);
 
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1,
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error,
                                 string.Format("{0}LoopStart: {1} : {2} : {3}"
                                     , thcnt.Str()
                                     , ThBasicInputTcp.ServerIsLive()
@@ -59,22 +60,22 @@ namespace PANRServ.PaBasic
                                 // Check to see if this NetworkStream is readable.
                                 if (_basicNetworkStream.DataAvailable)
                                 {
-                                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 4,
+                                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Debug,
                                         "MyTcpListener: (_basicNetworkStream.DataAvailable)");
 
                                     int readCount = 0;
-                                    string receivedCommand = TcpClientThreadClass.ReadByteByByte(_basicNetworkStream, _basicStreamReader, 20000, 1100, ref readCount);
+                                    string receivedCommand = TcpClientThreadClass.ReadByteByByte(_basicNetworkStream, _basicStreamReader, ForAcm.ReadbytBufsiz, ForAcm.ReadbytMilsec, ref readCount);
 
                                     string receivedCommandBlurIfValid;
                                     if (basicInput_verifyUserAndPass(receivedCommand, 4, out receivedCommandBlurIfValid))
                                     {
-                                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                                             "Received: " + receivedCommandBlurIfValid);
                                         HandleRequestsFromPluginWorker(receivedCommand, _basicStreamWriter);
                                     }
                                     else
                                     {
-                                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                                             "Received Basic Input with Invalid Password.");
                                     }
                                 }
@@ -84,7 +85,7 @@ namespace PANRServ.PaBasic
                                 }
                             }
 
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1,
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error,
                                 string.Format("{0}LoopEnd: {1} : {2} : {3}"
                                     , thcnt.Str()
                                     , ThBasicInputTcp.ServerIsLive()
@@ -94,17 +95,17 @@ namespace PANRServ.PaBasic
                     }
                     catch (SocketException exSock)
                     {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0, thcnt.Str()
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical, thcnt.Str()
                             + ": Message exchange failed: " + exSock.Message);
                     }
                     catch (OutOfMemoryException exOutOfMemory)
                     {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0, thcnt.Str() 
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical, thcnt.Str() 
                             + ": " + exOutOfMemory.Message + " OutOfMemoryException LST02");
                     }
                     catch (System.IO.IOException exIo)
                     {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0,
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical,
                             string.Format("{0}[\" + Program._readToEndCounter.ToString() + \"]len({1}:{2})): {3} IOException LST02"
                                 , thcnt.Str(), readToEndStr.Length, AsciiCodes(readToEndStr)
                                 , exIo.Message));
@@ -112,17 +113,17 @@ namespace PANRServ.PaBasic
                     catch (Exception exception)
                     {
                         Melravia.PureAccess.ADPod.Common.LogUtil.Error(exception.Message, exception);
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0,
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical,
                             thcnt.Str() + ": " + exception.Message + " Exception LST02");
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0,
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical,
                             thcnt.Str() + ": " + exception.Message + " Exception LST02 $" + exception.StackTrace);
                     }
                     finally
                     {
                         System.Threading.Interlocked.Decrement(ref ThBasicInputTcp.ListeningThreadAvaiableAyCount);
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, string.Format("Thread_Count = {0}"
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, string.Format("Thread_Count = {0}"
                             , ThBasicInputTcp.ListeningThreadAvaiableAyCount));
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1,
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error,
                             string.Format("{0}EXITING connection from: {1}", thcnt.Str(), thTcpListenerClientSocket.RemoteEndPoint));
                         if (_basicStreamReader != null)
                         {
@@ -151,13 +152,13 @@ namespace PANRServ.PaBasic
                 {
                     Melravia.PureAccess.ADPod.Common.LogUtil.Error(exError.Message, exError);
 
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0, thcnt.Str()
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical, thcnt.Str()
                         + ": Server could not accept connection: " + exError.Message);
                 }
                 catch (Exception exception)
                 {
                     Melravia.PureAccess.ADPod.Common.LogUtil.Error(exception.Message, exception);
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0, thcnt.Str()
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical, thcnt.Str()
                                                                                          + ": " + exception.Message + " Exception LST03");
                 }
             }
@@ -167,7 +168,7 @@ namespace PANRServ.PaBasic
 
                 try
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical,
                         string.Format("{0}: Failed to start server({1}): {2}", thcnt.Str(), exError.ErrorCode, exError.Message)
                     );
                 }
@@ -182,7 +183,7 @@ namespace PANRServ.PaBasic
                 Melravia.PureAccess.ADPod.Common.LogUtil.Error(exception.Message, exception);
                 try
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 0, thcnt.Str() + ": " + exception.Message);
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Critical, thcnt.Str() + ": " + exception.Message);
                 }
                 catch (Exception exLogError)
                 {
@@ -246,7 +247,7 @@ namespace PANRServ.PaBasic
             {
                 if (InputPass.Trim().Length < passwordMinLen)
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                     string.Format("User Error: Basic password must be longer than {0} characters.", passwordMinLen));
                                             rCmdWithPassBlurredIfValid = receivedCommand;
 
@@ -277,7 +278,7 @@ namespace PANRServ.PaBasic
             catch (Exception exception)
             {
                 Melravia.PureAccess.ADPod.Common.LogUtil.Error(exception.Message, exception);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "Exception verifying Basic password: " + exception.Message);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "Exception verifying Basic password: " + exception.Message);
                 rCmdWithPassBlurredIfValid = receivedCommand;
                 return false;
             }
@@ -287,7 +288,7 @@ namespace PANRServ.PaBasic
         {
             if (clientMessage.Contains("<QUERY><ALL DOORS>"))
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                                             "Received request for 'ALL DOORS'");
 
                 String resultMessage = "";
@@ -304,7 +305,7 @@ namespace PANRServ.PaBasic
                     {
                         if (retry > 0)
                         {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                                 string.Format("Retry({0}/{1}) Get 'ALL DOORS'", retry, retryMax));
                         }
 
@@ -320,7 +321,7 @@ namespace PANRServ.PaBasic
                     break;
                 }
 
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                                             "ALL DOORS"
                                             + resultMessage
                                             + "|");
@@ -348,7 +349,7 @@ namespace PANRServ.PaBasic
 
                 if (reqAccessPointName != "notFound")
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "Received request for 'DOOR'");
 
                     var resultAccessPoint = (AccessPoint)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.FindAccessPointByName,
@@ -357,7 +358,7 @@ namespace PANRServ.PaBasic
                     string resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.BuildAccessPointStringDlgt,
                         new object[] { resultAccessPoint });
 
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "DOOR" + resultMessage + "|");
 
                     streamWriter.Write(resultMessage);
@@ -367,12 +368,12 @@ namespace PANRServ.PaBasic
 
             else if (clientMessage.Contains("<QUERY><ALL IDFILE>"))
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                                             "Received request for 'ALL IDFILE'");
 
                 string resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.GetUsers);
 
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ALL IDFILE" + resultMessage + "|");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ALL IDFILE" + resultMessage + "|");
 
                 streamWriter.Write(resultMessage);
                 streamWriter.Flush();
@@ -380,12 +381,12 @@ namespace PANRServ.PaBasic
 
             else if (clientMessage.Contains("<QUERY><" + ForPanrServ.QuickReqUsersTag + ">"))
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                                             "Received request for '" + ForPanrServ.QuickReqUsersTag + "'");
 
                 string resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.GetUsersWithImages);
 
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, ForPanrServ.QuickReqUsersTag + resultMessage + "|");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, ForPanrServ.QuickReqUsersTag + resultMessage + "|");
 
                 streamWriter.Write(resultMessage);
                 streamWriter.Flush();
@@ -411,7 +412,7 @@ namespace PANRServ.PaBasic
 
                 if (reqUserId != "notFound")
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "Received request for 'IDFILE'");
 
                     long id;
@@ -422,7 +423,7 @@ namespace PANRServ.PaBasic
                                                 FrmMain.PanrServForm.GetUser, 
                                                 new object[] { id, false });
 
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "IDFILE" + resultMessage + "|");
 
                     streamWriter.Write(resultMessage);
@@ -450,7 +451,7 @@ namespace PANRServ.PaBasic
 
                 if (reqUserId != "notFound")
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "Received request for 'IDFILE IMAGES'");
 
                     long id;
@@ -461,7 +462,7 @@ namespace PANRServ.PaBasic
                                                 FrmMain.PanrServForm.GetUserImages,
                                                 new object[] { id });
 
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "IDFILE IMAGES" + resultMessage + "|");
 
                     streamWriter.Write(resultMessage);
@@ -486,7 +487,7 @@ namespace PANRServ.PaBasic
 
                 if (reqAccessPointName != "notFound")
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "Received request for 'ADMIT'");
 
                     var resultAccessPoint = (AccessPoint)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.FindAccessPointByName,
@@ -495,7 +496,7 @@ namespace PANRServ.PaBasic
                     string resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.Admit,
                         new object[] { resultAccessPoint.Id });
 
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "ADMIT" + resultMessage + "|");
 
                     streamWriter.Write(resultMessage);
@@ -521,7 +522,7 @@ namespace PANRServ.PaBasic
 
                 if (reqAccessPointName != "notFound")
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "Received request for 'UNLOCK'");
 
                     var resultAccessPoint = (AccessPoint)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.FindAccessPointByName,
@@ -530,7 +531,7 @@ namespace PANRServ.PaBasic
                     string resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.Unlock,
                         new object[] { resultAccessPoint.Id });
 
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "UNLOCK" + resultMessage + "|");
 
                     streamWriter.Write(resultMessage);
@@ -556,7 +557,7 @@ namespace PANRServ.PaBasic
 
                 if (reqAccessPointName != "notFound")
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "Received request for 'LOCKDOWN'");
 
                     var resultAccessPoint = (AccessPoint)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.FindAccessPointByName,
@@ -565,7 +566,7 @@ namespace PANRServ.PaBasic
                     string resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.Lockdown,
                         new object[] { resultAccessPoint.Id });
 
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "LOCKDOWN" + resultMessage + "|");
 
                     streamWriter.Write(resultMessage);
@@ -590,7 +591,7 @@ namespace PANRServ.PaBasic
 
                 if (reqAccessPointName != "notFound")
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "Received request for 'RESETNORMAL'");
 
                     var resultAccessPoint = (AccessPoint)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.FindAccessPointByName,
@@ -599,7 +600,7 @@ namespace PANRServ.PaBasic
                     string resultMessage = (string)FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.SetNormal,
                         new object[] { resultAccessPoint.Id });
 
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2,
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info,
                         "RESETNORMAL" + resultMessage + "|");
 
                     streamWriter.Write(resultMessage);
@@ -610,7 +611,7 @@ namespace PANRServ.PaBasic
             else
             {
                 string pass = (InputPass ?? "").Trim();
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3,
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending,
                     "UNHANDLED Basic Input: " + (pass.Length > 0 ? clientMessage.Replace(pass, "***") : clientMessage));
             }
 

@@ -11,6 +11,7 @@ using Melravia.PureAccess.ADPod.Common;
 using Melravia.PureAccess.ADPod.Entity.Common;
 using Melravia.PureAccess.ADPod.Entity.PureAccess;
 using Melravia.PureAccess.ADPod.Entity.StompProtocol;
+using MXSHARE;
 using Newtonsoft.Json;
 using PANRServ.Service.PureAccess;
 using PANRServ.Subscription;
@@ -160,7 +161,7 @@ public class TcpClientThreadClass
         var wsOnClose = false;
         var wsOnError = false;
         var wsClosedHere = false;
-        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "StartGettingMessages(BEGIN)");
+        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "StartGettingMessages(BEGIN)");
         var pingAt = DateTime.Now.AddSeconds(10);
 
         Tenant tenant = HttpCacheService.Instance.GetTenantFromCache();
@@ -170,7 +171,7 @@ public class TcpClientThreadClass
             tenant = HttpCacheService.Instance.GetTenantFromCache();
             if (tenant == null)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "MAY-NEED-ATTENTION: GetTenant() ");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "MAY-NEED-ATTENTION: GetTenant() ");
                 return;
             }
         }
@@ -184,7 +185,7 @@ public class TcpClientThreadClass
                 string messageOutServerConnection = "(this string is set later)";
 
                 tmpWsUrl = WebsocketsUrl;
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "**: url='" + (WebsocketsUrl ?? "null") + "'");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "**: url='" + (WebsocketsUrl ?? "null") + "'");
                 ws.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
                 ws.SetCredentials(Username, Password, true);
                 
@@ -192,7 +193,7 @@ public class TcpClientThreadClass
                 ws.OnOpen += (sender, e) =>
                     {
                         var webSocket = sender as WebSocket;
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Websocket connection opened");
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Websocket connection opened");
                         var deserializer = new StompMessageSerializer();
                         var connectMessage = new StompMessage("CONNECT")
                         {
@@ -239,7 +240,7 @@ public class TcpClientThreadClass
                 ws.OnClose += (sender, closeEventArgs) =>
                     {
                         if (FrmMain.PanrServForm.IsHandleCreated) {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $">>> ws.OnClose.Code({closeEventArgs.Code}).REASON: {closeEventArgs.Reason}");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $">>> ws.OnClose.Code({closeEventArgs.Code}).REASON: {closeEventArgs.Reason}");
                         }
                         wsOnClose = true;
                         var webSocket = sender as WebSocket;
@@ -250,7 +251,7 @@ public class TcpClientThreadClass
                             // 30 seconds and then reconnects this same socket once. The main loop
                             // also sees wsOnClose and leaves.
                             if (!AllowWebsocketToRun || wsClosedHere) return;
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "Attempting to reconnect websocket every 30 seconds.");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "Attempting to reconnect websocket every 30 seconds.");
                             Thread.Sleep(30 * 1000);
                             webSocket.Connect();
                         }
@@ -260,7 +261,7 @@ public class TcpClientThreadClass
                     {
                         wsOnError = true;
                         if (FrmMain.PanrServForm.IsHandleCreated) {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $">>> ws.OnError !!... {Environment.NewLine}{eMsg.Exception}{Environment.NewLine}{eMsg.Message}");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $">>> ws.OnError !!... {Environment.NewLine}{eMsg.Exception}{Environment.NewLine}{eMsg.Message}");
                         }
                     };
 
@@ -276,7 +277,7 @@ public class TcpClientThreadClass
                         
                         if (FrmMain.ExtraLogChecked)
                         {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "RECEIVED: Websocket Stomp Message ... " + stompMessage.Command );
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "RECEIVED: Websocket Stomp Message ... " + stompMessage.Command );
                         }
                         SubscriptionType subscriptionType;
                         if (stompMessage.Headers.ContainsKey("destination"))
@@ -290,7 +291,7 @@ public class TcpClientThreadClass
                              subscriptionType = SubscriptionTopics[destination];
                             if (FrmMain.ExtraLogChecked)
                             {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"RECEIVED: Websocket Stomp Message ... {subscriptionType}");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"RECEIVED: Websocket Stomp Message ... {subscriptionType}");
                             }
                         }
                         else return;
@@ -303,7 +304,7 @@ public class TcpClientThreadClass
 
                         if (FrmMain.CheckBoxShowPaDetailChecked)
                         {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, DateTime.Now.ToString("hh:mm:ss tt zz\n\n") + PrettifyJson(stompMessage.Body));
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, DateTime.Now.ToString("hh:mm:ss tt zz\n\n") + PrettifyJson(stompMessage.Body));
                         }
 
                         switch (subscriptionType)
@@ -329,11 +330,11 @@ public class TcpClientThreadClass
                 };
                 if (!ws.IsAlive)
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "WebSocket (for events) CONNECTING to " + WebsocketsUrl + " ...");
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "WebSocket (for events) CONNECTING to " + WebsocketsUrl + " ...");
                     ws.Connect();
                 }
 
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "SUCCESS");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "SUCCESS");
                 ReopenWebsocket = DateTime.Now.AddSeconds(ReopenWebsocketEveryXSeconds);
 
                 // Keeps running until the app closes. A stop by the user is handled inside the
@@ -352,7 +353,7 @@ public class TcpClientThreadClass
                         }
                         _streamWriter?.Write(MessageForOutputPort);
                         _streamWriter?.Flush();
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Outgoing TEST MESSAGE: " + MessageForOutputPort);
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Outgoing TEST MESSAGE: " + MessageForOutputPort);
                         MessageForOutputPort = null;
                     }
 
@@ -365,9 +366,9 @@ public class TcpClientThreadClass
                         pingAt = DateTime.Now.AddSeconds(60);
                         if (ws.Ping() == true)
                         {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"(heartbeat), (ws.Ping()={true}).");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, $"(heartbeat), (ws.Ping()={true}).");
                         } else {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"Event Subscription: Will try to reconnect, Reason(ws.Ping()={false}).");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, $"Event Subscription: Will try to reconnect, Reason(ws.Ping()={false}).");
                             break;
                         }
                     }
@@ -379,13 +380,13 @@ public class TcpClientThreadClass
                         // for the conditions tested above it.
                         if (!wsIsAlive || wsOnClose || wsOnError)
                         {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"WEBSOCKET RESTARTING(a): (IsAlive={wsIsAlive}), (Close={wsOnClose}), (Error={wsOnError}).");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, $"WEBSOCKET RESTARTING(a): (IsAlive={wsIsAlive}), (Close={wsOnClose}), (Error={wsOnError}).");
                         } else if (!AllowWebsocketToRun)
                         {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"WEBSOCKET STOPPED: (by user).");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, $"WEBSOCKET STOPPED: (by user).");
                         } else if (ReopenWebsocket <= DateTime.Now)
                         {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"WEBSOCKET RESTARTING(b): (Every {ReopenWebsocketEveryXSeconds} seconds).");
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, $"WEBSOCKET RESTARTING(b): (Every {ReopenWebsocketEveryXSeconds} seconds).");
                         }
                         wsClosedHere = true;
                         ws.Close();
@@ -409,7 +410,7 @@ public class TcpClientThreadClass
                              {
                                  _streamWriter.Write(MessageToSendAtList[i].MsgToSend);
                                  _streamWriter.Flush();
-                                 FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Outgoing: " + MessageToSendAtList[i].MsgToSend);
+                                 FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Outgoing: " + MessageToSendAtList[i].MsgToSend);
                                  MessageToSendAtList.RemoveAt(i);
                                  sentMessage = true;
                                  break;
@@ -438,8 +439,8 @@ public class TcpClientThreadClass
                 {
                     if (!FrmMain.AppClosing)
                     {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "url='" + (tmpWsUrl ?? "null") + "' Exception: " + e.Message);
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "StartGettingMessages(): " + e.Message + Environment.NewLine + e.StackTrace);
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "url='" + (tmpWsUrl ?? "null") + "' Exception: " + e.Message);
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "StartGettingMessages(): " + e.Message + Environment.NewLine + e.StackTrace);
                         // Holds back about 10 seconds before the method returns, which paces any
                         // restart after a failure.
                         Thread.Sleep(10 * 1010);
@@ -449,7 +450,7 @@ public class TcpClientThreadClass
                 }
                 catch (Exception ex)
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Exception: " + ex.Message + ".");
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Exception: " + ex.Message + ".");
                     LogUtil.Error(ex.Message, ex);
                 }
             }
@@ -474,13 +475,13 @@ public class TcpClientThreadClass
         {
             if (Connect(ipAddress, port, out var eMsg))
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "TCP client connected successfully");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "TCP client connected successfully");
             }
             else
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "Connect(to IM-ACX) FAILED: Error Message " + eMsg);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "Reconnect FAILED to \"Server Connection (Output)\": ipAddr(" + (ipAddress ?? "null") + "), port(" + port + ").");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "... did not send: " + (messageOutServerConnection ?? "null"));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "Connect(to IM-ACX) FAILED: Error Message " + eMsg);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "Reconnect FAILED to \"Server Connection (Output)\": ipAddr(" + (ipAddress ?? "null") + "), port(" + port + ").");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "... did not send: " + (messageOutServerConnection ?? "null"));
             }
         }
 
@@ -502,14 +503,14 @@ public class TcpClientThreadClass
                     }
                     else
                     {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Failed to deserialize connected status");
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Failed to deserialize connected status");
                         return "Failed to deserialize connected status";
                     }
                     failureContext = "failed after build of \"messageOut\"";
                 }
 
                 // Index 2 or 3 of the disregard setting blocks onConnectedStatus lines.
-                if (FrmMain.CbDisregardMsgSelectedIdx != 2 && FrmMain.CbDisregardMsgSelectedIdx != 3)
+                if (FrmMain.CbDisregardMsgSelectedIdx != FrmMain.CbDisregardMsg2OnConnectedStatus && FrmMain.CbDisregardMsgSelectedIdx != FrmMain.CbDisregardMsg3Both)
                 {
                     failureContext = "failed to send to integrated system: \"messageOut\" of " + (messageOutServerConnection ?? "null");
                     if (_streamWriter != null)
@@ -517,13 +518,13 @@ public class TcpClientThreadClass
                         _streamWriter.Write(messageOutServerConnection);
                         _streamWriter.Flush();
                     }
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Outgoing: " + messageOutServerConnection);
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Outgoing: " + messageOutServerConnection);
                 }
             }
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "Exception occurred " + failureContext + "." + Environment.NewLine + e.Message);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "Exception occurred " + failureContext + "." + Environment.NewLine + e.Message);
                 CloseTcpClient();
             }
         }
@@ -549,13 +550,13 @@ public class TcpClientThreadClass
             {
                 if (Connect(ipAddress, port, out var eMsg))
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "TCP client connected successfully");
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "TCP client connected successfully");
                 }
                 else
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "Connect(to IM-ACX) FAILED: Error Message " + eMsg);
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "Reconnect FAILED to \"Server Connection (Output)\": ipAddr(" + (ipAddress ?? "null") + "), port(" + port + ").");
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "... did not send: " + (messageOutServerConnection ?? "null"));
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "Connect(to IM-ACX) FAILED: Error Message " + eMsg);
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "Reconnect FAILED to \"Server Connection (Output)\": ipAddr(" + (ipAddress ?? "null") + "), port(" + port + ").");
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "... did not send: " + (messageOutServerConnection ?? "null"));
                 }
             }
 
@@ -575,30 +576,30 @@ public class TcpClientThreadClass
                         {
                             _streamWriter.Write(messageOutServerConnection);
                             _streamWriter.Flush();
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Outgoing(TEST): " + messageOutServerConnection);
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Outgoing(TEST): " + messageOutServerConnection);
                         }
                         else
                         {
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Outgoing(TEST): (Not sent, streamWriter=null): " + messageOutServerConnection);
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Outgoing(TEST): (Not sent, streamWriter=null): " + messageOutServerConnection);
                         }
 
                         messageOutServerConnection = $"{DateAndTime(DateTime.Now)}<{accessPointStatus.OpenStatus?.ToUpper()}><{accessPointStatus.AccessPointId}><{tenant.Id}><OPENSTATUS>|";
                     }
                     failureContext = "failed to handle \"messageOut\"";
                     var sendTheLine = accessPointStatus.OpenStatus != null && accessPointStatus.OpenStatus.ToUpper().Trim().Equals("UNKNOWN");
-                    if (FrmMain.CbDisregardMsgSelectedIdx != 1 && FrmMain.CbDisregardMsgSelectedIdx != 3 && sendTheLine)
+                    if (FrmMain.CbDisregardMsgSelectedIdx != FrmMain.CbDisregardMsg1OpenStatus && FrmMain.CbDisregardMsgSelectedIdx != FrmMain.CbDisregardMsg3Both && sendTheLine)
                     {
                         failureContext = "failed to send to integrated system: \"messageOut\" of " + (messageOutServerConnection ?? "null");
                         _streamWriter?.Write(messageOutServerConnection);
                         _streamWriter?.Flush();
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Outgoing: " + messageOutServerConnection);
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Outgoing: " + messageOutServerConnection);
                     }
                     failureContext = "failed after send \"messageOut\"";
                 }
                 catch (Exception e)
                 {
                     LogUtil.Error(e.Message, e);
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "Exception occurred " + failureContext + "." + Environment.NewLine + e.Message);
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "Exception occurred " + failureContext + "." + Environment.NewLine + e.Message);
                     CloseTcpClient();
                 }
             }
@@ -623,13 +624,13 @@ public class TcpClientThreadClass
         {
             // Unlike the other handlers, the success message is shown when a connection already
             // exists, not after a new one is made.
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "TCP client connected successfully");
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "TCP client connected successfully");
         }
         else if (!Connect(ipAddress, port, out var eMsg))
         {
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "Connect(to IM-ACX) FAILED: Error Message " + eMsg);
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "Reconnect FAILED to \"Server Connection (Output)\": ipAddr(" + (ipAddress ?? "null") + "), port(" + port + ").");
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "... did not send: " + (messageOutServerConnection ?? "null"));
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "Connect(to IM-ACX) FAILED: Error Message " + eMsg);
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "Reconnect FAILED to \"Server Connection (Output)\": ipAddr(" + (ipAddress ?? "null") + "), port(" + port + ").");
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "... did not send: " + (messageOutServerConnection ?? "null"));
         }
 
         if (numRetriesAvailable > 0)
@@ -701,7 +702,7 @@ public class TcpClientThreadClass
                     }
                     else
                     {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Failed to deserialize alert");
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Failed to deserialize alert");
                         return "Failed to deserialize alert";
                     }
 
@@ -710,12 +711,12 @@ public class TcpClientThreadClass
                 failureContext = "failed to send to integrated system: \"messageOut\" of " + (messageOutServerConnection ?? "null");
                 _streamWriter?.Write(messageOutServerConnection);
                 _streamWriter?.Flush();
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Outgoing: " + messageOutServerConnection);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Outgoing: " + messageOutServerConnection);
             }
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "Exception occurred " + failureContext + "." + Environment.NewLine + e.Message);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "Exception occurred " + failureContext + "." + Environment.NewLine + e.Message);
                 CloseTcpClient();
             }
         }
@@ -735,13 +736,13 @@ public class TcpClientThreadClass
         {
             if (Connect(ipAddress, port, out var eMsg))
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "TCP client connected successfully");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "TCP client connected successfully");
             }
             else
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "Connect(to IM-ACX) FAILED: Error Message " + eMsg);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "Reconnect FAILED to \"Server Connection (Output)\": ipAddr(" + (ipAddress ?? "null") + "), port(" + port + ").");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "... did not send: " + (messageOutServerConnection ?? "null"));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "Connect(to IM-ACX) FAILED: Error Message " + eMsg);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "Reconnect FAILED to \"Server Connection (Output)\": ipAddr(" + (ipAddress ?? "null") + "), port(" + port + ").");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "... did not send: " + (messageOutServerConnection ?? "null"));
             }
         }
 
@@ -757,7 +758,7 @@ public class TcpClientThreadClass
                     // failure report shows this text.
                     if (eventMessage == null)
                     {
-                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"Failed to deserialize activity.");
+                        FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, $"Failed to deserialize activity.");
                         return $"Failed to deserialize activity.";
                     }
 
@@ -813,7 +814,7 @@ public class TcpClientThreadClass
                             break;
                         // An unknown type is sent through unchanged, shown in upper case.
                         default:
-                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, $"Processing UNKNOWN Event Output: " + eventType);
+                            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, $"Processing UNKNOWN Event Output: " + eventType);
                             break;
                     }
 
@@ -932,12 +933,12 @@ public class TcpClientThreadClass
                 failureContext = "failed to send to integrated system: \"messageOut\" of " + (messageOutServerConnection ?? "null");
                 _streamWriter?.Write(messageOutServerConnection);
                 _streamWriter?.Flush();
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "Outgoing: " + messageOutServerConnection);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "Outgoing: " + messageOutServerConnection);
             }
             catch (Exception e)
             {
                 LogUtil.Error(e.Message, e);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "Exception occurred " + failureContext + "." + Environment.NewLine + e.Message);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "Exception occurred " + failureContext + "." + Environment.NewLine + e.Message);
                 CloseTcpClient();
             }
         }
@@ -1028,7 +1029,7 @@ public class TcpClientThreadClass
                 stopTime = DateTime.Now;
                 // Only the first wait uses the caller's timeout. Each later gap between chunks is
                 // measured against a fixed 1100 ms.
-                timeoutMillisec = 1100;
+                timeoutMillisec = ForAcm.ReadbytMilsec;
             }
             else
             {

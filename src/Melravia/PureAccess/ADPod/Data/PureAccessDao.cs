@@ -76,7 +76,7 @@ namespace Melravia.PureAccess.ADPod.Data
                 LogUtil.Error(e.Message, e);
                 if (FrmMain.FormLoadComplete)
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "PureAccessDao()(" + (localConfigDao == null ? "Null" : "NotNull") +  ") Exception: " + e.Message);
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "PureAccessDao()(" + (localConfigDao == null ? "Null" : "NotNull") +  ") Exception: " + e.Message);
                     throw;
                 }
             }
@@ -146,9 +146,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + request.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(request, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + request.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(request, ", "));
             }
 
             if (!IsResponseSuccess(response, "User"))
@@ -157,7 +157,7 @@ namespace Melravia.PureAccess.ADPod.Data
             }
 
             if (FrmMain.CheckBoxShowPaDetailChecked)
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "User: " + PANRServ.PaSrvrConn.TcpClientThreadClass.PrettifyJson(response.Content));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "User: " + PANRServ.PaSrvrConn.TcpClientThreadClass.PrettifyJson(response.Content));
             return response;
         }
 
@@ -179,9 +179,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + request.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(request, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + request.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(request, ", "));
             }
 
             if (!IsResponseSuccess(response, nameof(GetUserAndImage)))
@@ -210,9 +210,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + request.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(request, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + request.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(request, ", "));
             }
 
             if (!IsResponseSuccess(response, nameof(GetUsers)))
@@ -241,9 +241,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + request.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(request, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + request.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(request, ", "));
             }
 
             if (!IsResponseSuccess(response, nameof(GetUsersAndImages)))
@@ -272,9 +272,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + request.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(request, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + request.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(request, ", "));
             }
             if (!IsResponseSuccess(response, nameof(GetAccessPoint)))
             {
@@ -304,9 +304,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + request.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(request, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + request.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(request, ", "));
             }
 
             if (!IsResponseSuccess(response, nameof(GetAccessPoints)))
@@ -359,9 +359,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
                 if (FrmMain.CheckBoxShowReqBaseUrl)
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + request.Resource);
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(request, ", "));
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + request.Resource);
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(request, ", "));
                 }
 
                 if (!IsResponseSuccess(response, "GetTenant"))
@@ -373,7 +373,7 @@ namespace Melravia.PureAccess.ADPod.Data
             catch (Exception ex)
             {
                 LogUtil.Error(ex.Message, ex);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 1, "GetTenant() EXCEPTION: " + ex.Message);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Error, "GetTenant() EXCEPTION: " + ex.Message);
                 throw;
             }
         }
@@ -391,9 +391,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + restRequest.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(restRequest, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + restRequest.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(restRequest, ", "));
             }
 
             if (!IsResponseSuccess(restResponse, nameof(Admit)))
@@ -421,9 +421,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + restRequest.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(restRequest, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + restRequest.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(restRequest, ", "));
             }
 
             if (!IsResponseSuccess(restResponse, nameof(Unlock)))
@@ -441,9 +441,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + restRequest.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(restRequest, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + restRequest.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(restRequest, ", "));
             }
 
             if (!IsResponseSuccess(restResponse, nameof(LockDown)))
@@ -461,9 +461,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + restRequest.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(restRequest, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{_restClient.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + restRequest.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(restRequest, ", "));
             }
 
             if (!IsResponseSuccess(restResponse, nameof(SetNormal)))
@@ -505,9 +505,9 @@ namespace Melravia.PureAccess.ADPod.Data
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12; //TLS 1.2
 
             if (_localConfigDao == null)
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ATTENTION: localConfigDao == null");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ATTENTION: localConfigDao == null");
             else if (_localConfigDao.LocalConfig == null)
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ATTENTION: localConfigDao.LocalConfig == null");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ATTENTION: localConfigDao.LocalConfig == null");
             else if (FrmMain.PanrServForm.IsHandleCreated)
                 FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 5, callerIdTag + ": /login (User='" + (_localConfigDao.LocalConfig.PaUsername ?? "null") + "'), (Pass='" + (_localConfigDao.LocalConfig.PaPassword == null ? "null" : "********") + "').");
 
@@ -551,9 +551,9 @@ namespace Melravia.PureAccess.ADPod.Data
 
             if (FrmMain.CheckBoxShowReqBaseUrl)
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"ReqBaseURL = \"{client.BaseUrl}\"");
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqResource = " + request.Resource);
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "ReqParameters = " + ReqParameters(request, ", "));
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"ReqBaseURL = \"{client.BaseUrl}\"");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqResource = " + request.Resource);
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "ReqParameters = " + ReqParameters(request, ", "));
             }
 
             if (!IsResponseSuccess(response, "SetRequestTokens"))
@@ -609,7 +609,7 @@ namespace Melravia.PureAccess.ADPod.Data
                     sb.Append("___ Parameter(" + kvp.Key + "): '" + kvp.Value + "'" + Environment.NewLine);
             }
 
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatus, 4, $"___ {method} Request.Resource: {restEndPoint}{Environment.NewLine}{(sb != null ? sb.ToString() : "")}");
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatus, LogType.Debug, $"___ {method} Request.Resource: {restEndPoint}{Environment.NewLine}{(sb != null ? sb.ToString() : "")}");
 
             return retVal;
         }
@@ -628,8 +628,8 @@ namespace Melravia.PureAccess.ADPod.Data
             }
 
             //Error since status was not ok
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "[" + idTag + "] Response FAILED: " + GetResponseValue(response, "errorMessage"));
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 3, "[" + idTag + "] RESPONSE: " + response.Content);
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "[" + idTag + "] Response FAILED: " + GetResponseValue(response, "errorMessage"));
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Pending, "[" + idTag + "] RESPONSE: " + response.Content);
             return false;
         }
 

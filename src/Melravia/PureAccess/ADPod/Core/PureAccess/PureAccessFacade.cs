@@ -41,7 +41,7 @@ namespace Melravia.PureAccess.ADPod.Core.PureAccess
                 LogUtil.Error(ex.Message, ex);
                 if (FrmMain.FormLoadComplete)
                 {
-                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, "Url probably not valid. PureAccessFacade Exception: " + ex.Message);
+                    FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, "Url probably not valid. PureAccessFacade Exception: " + ex.Message);
                 }
             }
         }
@@ -235,7 +235,7 @@ namespace Melravia.PureAccess.ADPod.Core.PureAccess
             }
             else
             {
-                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, $"Cannot retrieve Tenant from Pure Access because credentials are not defined in config.");
+                FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, $"Cannot retrieve Tenant from Pure Access because credentials are not defined in config.");
                 LogUtil.Error("Cannot retrieve Tenant from Pure Access because credentials are not defined in config.");
             }
         }
@@ -246,7 +246,7 @@ namespace Melravia.PureAccess.ADPod.Core.PureAccess
         /// </summary>
         private static void LogErrorMessage(string tenantLogMessage)
         {
-            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, 2, tenantLogMessage);
+            FrmMain.PanrServForm.Invoke(FrmMain.PanrServForm.UpdateStatusLine, LogType.Info, tenantLogMessage);
             LogUtil.Error(tenantLogMessage);
         }
     }
